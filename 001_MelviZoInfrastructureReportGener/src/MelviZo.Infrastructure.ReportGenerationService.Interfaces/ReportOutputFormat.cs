@@ -1,0 +1,12 @@
+using System;
+
+namespace MelviZo.Infrastructure.ReportGenerationService.Interfaces
+{
+    [Flags]
+    public enum ReportOutputFormat
+    {
+        None = 0,
+        Doc = 1,
+        Pdf = 2
+    }
+}

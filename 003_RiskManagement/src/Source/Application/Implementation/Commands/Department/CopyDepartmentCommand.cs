@@ -1,0 +1,18 @@
+using RiskManagement.Application.Interfaces;
+
+namespace RiskManagement.Application.Implementation.Commands.Department;
+
+internal class CopyDepartmentCommand : ICommand
+{
+	private readonly IUiProvider _uiProvider;
+
+	public CopyDepartmentCommand(IUiProvider uiProvider)
+	{
+		_uiProvider = uiProvider;
+	}
+
+	public void Execute()
+	{
+		_uiProvider.CopyPasteBuffer.Push(_uiProvider.Department);
+	}
+}

@@ -1,0 +1,216 @@
+using RiskManagement.Application.Interfaces;
+using RiskManagement.Application.Interfaces.Dto.Responses.Company;
+using RiskManagement.Application.Interfaces.Modifications;
+using RiskManagement.Application.Interfaces.Services;
+using RiskManagement.DataAccess.Interfaces.Repositories;
+using RiskManagement.DesktopUI.Controls;
+using RiskManagement.DesktopUI.Dialogs.Tools;
+using RiskManagement.DesktopUI.Dialogs.Tools.Company;
+using RiskManagement.DesktopUI.Helpers;
+using RiskManagement.Entities.Company;
+using RiskManagement.Entities.Company.Dependent;
+using RiskManagement.Entities.Company.HazardousObject;
+using RiskManagement.Entities.Company.HazardousRecord;
+using RiskManagement.Entities.Company.SpecialEstimate;
+using RiskManagement.Entities.Company.Wrappers;
+using RiskManagement.Entities.Directory;
+using Application.Interfaces;
+using Utils.Extensions;
+using static RiskManagement.DesktopUI.Helpers.ControlHelper;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Entities;
+using Utils;
+using static Application.Constants.Messages;
+using TreeNode = System.Windows.Forms.TreeNode;
+using Newtonsoft.Json;
+using static Newtonsoft.Json.Formatting;
+
+namespace RiskManagement.DesktopUI
+{
+    public partial class MainForm : Form, IUiProvider, IRepositoryProvider, IInfrastructureProvider, IGlobalProfStandardProvider
+    {
+        #region IGlobalProfStandardProvider
+
+        public ProfStandardCode AssignDangersBySample(ISimpleDirectoryRepository<ProfStandardCode> repository, ProfStandardCode globalProfStandardCode)
+        {
+            var form = new AssignDangersBySampleForm(repository, globalProfStandardCode);
+            return form.ShowDialog() == DialogResult.OK ? form.ProfStandard : null;
+        }
+
+        public ProfStandardCode CreateProfStandardBySample(IExtendedDirectoryRepository<ProfStandardCode> repository)
+        {
+            var form = new CreateProfStandardBySample(repository);
+            return form.ShowDialog() == DialogResult.OK && form.ProfStandard is not null ? form.ProfStandard : null;
+        }
+
+        #endregion
+
+        #region IUiProvider
+
+        public IReadOnlyCollection<MeasureWrapper> MeasureParametersBatchAssign(
+            IReadOnlyCollection<MeasureWrapper> uniqueMeasures, Func<IReadOnlyCollection<MeasureWrapper>, Task> handleApply)
+        {
+            var form = new MeasureParametersBatchAssignForm(this, this, uniqueMeasures, handleApply);
+            form.ShowDialog();
+            return form.Measures;
+        }
+
+        public IReadOnlyCollection<Danger> DangersBatchAssign(
+            ISearchableRepository<Danger> dangerRepository, IExtendedDirectoryRepository<ProfStandardCode> profStandardRepository)
+        {
+            var form = new DangersBatchAssignForm(dangerRepository, profStandardRepository);
+            return form.ShowDialog() == DialogResult.OK && form.Dangers.Any() ? form.Dangers : Array.Empty<Danger>();
+        }
+
+        public IReadOnlyCollection<ProfStandardCode> DangersBatchUnlink(IExtendedDirectoryRepository<ProfStandardCode> profStandardRepository)
+        {
+            var form = new DangersBatchUnlinkForm(profStandardRepository);
+            return form.ShowDialog() == DialogResult.OK && form.ProfStandards.Any() ? form.ProfStandards : Array.Empty<ProfStandardCode>();
+        }
+
+        #endregion
+
+        public void SwitchToFirstTreeNode()
+        {
+            var firstNode = GetFirstTreeNodeOrDefault();
+            if (firstNode is not null)
+                SwitchView(firstNode);
+        }
+
+        private string GetVersionString()
+        {
+            var version = Assembly.GetExecutingAssembly().GetName().Version;
+            return $"{version.Major}.{version.Minor}.{version.Build}.{version.Revision}";
+        }
+
+        private async Task SaveAsync()
+        {
+            var isDirectoryMode = IsDirectoryMode;
+            if (!isDirectoryMode && HighlightValidationErrors(ValidateCompanyInput()))
+                return;
+
+            SetBusy(true);
+
+            await Task.Run(async () =>
+            {
+                var saveRes = await SafeExecuteAsync(() =>
+                    isDirectoryMode ? SaveDirectoryAsync() : SaveCompanyAsync());
+                var savedMessage = isDirectoryMode ? DATA_APPLIED : NORMATIVE_DOCS_SAVED_SUCCESSFULLY;
+                var wasError = !saveRes.Out("Ошибка при применении данных", out var err, savedMessage);
+
+                if (!wasError && !isDirectoryMode)
+                {
+                    RefreshCompany();
+                    await MeasureTypes.ReInitializeAsync(DirectoryRepository.GetListAsync<MeasureType>);
+                }
+
+                if (!wasError)
+                    Dirty = false;
+
+                OpenActionsForm(true);
+                SetBusy(false);
+
+                if (wasError)
+                    this.ShowError(err);
+            });
+        }
+
+        private void AssignChangeHandlers(Control.ControlCollection controls, Action onDirtyChanged = null)
+        {
+            foreach (var control in controls)
+            {
+                if (control is DirectoryItemGroup or SimpleAutocompleteTextBox)
+                    continue;
+
+                if (control is TextBox {AutoCompleteMode: AutoCompleteMode.None} t)
+                    t.TextChanged += (_, _) => onDirtyChanged?.Invoke();
+
+                if (control is CheckedListBox c)
+                    c.ItemCheck += (_, _) => onDirtyChanged?.Invoke();
+
+                if (control is Control {Controls: { Count: > 0 } innerControls} cc)
+                    AssignChangeHandlers(cc.Controls, onDirtyChanged);
+            }
+        }
+
+        private void ClearInput(Control.ControlCollection controls = null)
+        {
+            if (controls is null)
+            {
+                ClearInput(dangerPanel.Controls);
+                return;
+            }
+
+            foreach (var control in controls)
+            {
+                if (control is TextBox txt)
+                    txt.Text = string.Empty;
+
+                if (control is ListBox l)
+                    l.Items.Clear();
+
+                if (control is Control {Controls: { Count: > 0 } innerControls} cc)
+                    ClearInput(cc.Controls);
+            }
+        }
+
+        private void ClearDataBindings(ControlCollection controls)
+        {
+            foreach (Control control in controls)
+            {
+                control.DataBindings.Clear();
+            }
+        }
+
+        private bool HighlightValidationErrors(IReadOnlyCollection<(string error, Control control)> validationResult)
+        {
+            errorProvider.Clear();
+            foreach (var ctrlError in validationResult)
+            {
+                errorProvider.SetError(ctrlError.control, ctrlError.error);
+                errorProvider.SetIconAlignment(ctrlError.control, ErrorIconAlignment.MiddleLeft);
+            }
+
+            return validationResult.Any();
+        }
+
+        #region Events
+
+        private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (Dirty && !MessageBoxHelper.Ask("Закрыть без сохранения?"))
+                e.Cancel = true;
+        }
+
+        private async void save_Click(object sender, EventArgs e)
+        {
+            await SaveAsync();
+        }
+
+        private void cancel_Click(object sender, EventArgs e)
+        {
+            if (IsDirectoryMode)
+            {
+                CancelDirectory();
+                return;
+            }
+
+            CancelCompany();
+        }
+
+        #endregion
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+                components.Dispose();
+
+            base.Dispose(disposing);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace MelviZo.Infrastructure.ReportGenerationService.Exceptions
+{
+    public class ReportingException : Exception
+    {
+        public ReportingException(string msg)
+            : base(msg)
+        {
+        }
+
+        public ReportingException(string msg, Exception inner)
+            : base(msg, inner)
+        {
+        }
+    }
+}

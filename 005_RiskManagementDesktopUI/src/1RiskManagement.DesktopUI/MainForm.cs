@@ -1,31 +1,18 @@
 using RiskManagement.Application.Interfaces;
-using RiskManagement.Application.Interfaces.Dto.Responses.Company;
-using RiskManagement.Application.Interfaces.Modifications;
-using RiskManagement.Application.Interfaces.Services;
 using RiskManagement.DataAccess.Interfaces.Repositories;
 using RiskManagement.DesktopUI.Controls;
 using RiskManagement.DesktopUI.Dialogs.Tools;
 using RiskManagement.DesktopUI.Dialogs.Tools.Company;
 using RiskManagement.DesktopUI.Helpers;
 using RiskManagement.Entities.Company;
-using RiskManagement.Entities.Company.Dependent;
-using RiskManagement.Entities.Company.HazardousObject;
-using RiskManagement.Entities.Company.HazardousRecord;
-using RiskManagement.Entities.Company.SpecialEstimate;
 using RiskManagement.Entities.Company.Wrappers;
 using RiskManagement.Entities.Directory;
-using Application.Interfaces;
-using Utils.Extensions;
-using static RiskManagement.DesktopUI.Helpers.ControlHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Entities;
-using Utils;
-using static Application.Constants.Messages;
 using TreeNode = System.Windows.Forms.TreeNode;
 using Newtonsoft.Json;
 using static Newtonsoft.Json.Formatting;
@@ -96,28 +83,24 @@ namespace RiskManagement.DesktopUI
 
             SetBusy(true);
 
-            await Task.Run(async () =>
+            // SaveDirectoryAsync/SaveCompanyAsync сами журналируют и показывают ошибку сохранения
+            var saved = await Task.Run(() =>
+                isDirectoryMode ? SaveDirectoryAsync() : SaveCompanyAsync());
+            var wasError = !saved;
+
+            if (!wasError && !isDirectoryMode)
             {
-                var saveRes = await SafeExecuteAsync(() =>
-                    isDirectoryMode ? SaveDirectoryAsync() : SaveCompanyAsync());
-                var savedMessage = isDirectoryMode ? DATA_APPLIED : NORMATIVE_DOCS_SAVED_SUCCESSFULLY;
-                var wasError = !saveRes.Out("Ошибка при применении данных", out var err, savedMessage);
+                await RefreshCompaniesAutocompleteSourcesAsync();
+                await RefreshDirectoryAutocompleteSourcesAsync();
+            }
 
-                if (!wasError && !isDirectoryMode)
-                {
-                    RefreshCompany();
-                    await MeasureTypes.ReInitializeAsync(DirectoryRepository.GetListAsync<MeasureType>);
-                }
+            if (!wasError)
+                Dirty = false;
 
-                if (!wasError)
-                    Dirty = false;
+            SetBusy(false);
 
-                OpenActionsForm(true);
-                SetBusy(false);
-
-                if (wasError)
-                    this.ShowError(err);
-            });
+            if (!wasError)
+                Info("Готово");
         }
 
         private void AssignChangeHandlers(Control.ControlCollection controls, Action onDirtyChanged = null)
@@ -159,7 +142,7 @@ namespace RiskManagement.DesktopUI
             }
         }
 
-        private void ClearDataBindings(ControlCollection controls)
+        private void ClearDataBindings(Control.ControlCollection controls)
         {
             foreach (Control control in controls)
             {

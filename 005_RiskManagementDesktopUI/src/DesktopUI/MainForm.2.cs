@@ -11,48 +11,21 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using RiskManagement.Application.Implementation.Enums;
-using RiskManagement.Application.Implementation.Exporters.Excel;
-using RiskManagement.Application.Implementation.Extensions;
-using RiskManagement.Application.Implementation.GlobalProfStandard;
-using RiskManagement.Application.Implementation.Providers.BulkFix;
-using RiskManagement.Application.Implementation.Query.Directory;
-using RiskManagement.Application.Implementation.Reporting;
-using RiskManagement.Application.Implementation.Ui.FormAreas.TableLayoutPanel;
-using RiskManagement.Application.Implementation.Ui.FormControlInitializer;
-using RiskManagement.Application.Implementation.Ui.RadioButtonBundles;
 using RiskManagement.Application.Interfaces;
-using RiskManagement.Application.Interfaces.Providers;
-using RiskManagement.DataAccess.Interfaces.Common;
-using RiskManagement.DataAccess.Interfaces.Location;
-using RiskManagement.DataAccess.Interfaces.Operation;
 using RiskManagement.DataAccess.Interfaces.Repositories;
 using RiskManagement.DesktopUI.Abstractions;
 using RiskManagement.DesktopUI.Extensions;
-using RiskManagement.DesktopUI.Filters;
-using RiskManagement.DesktopUI.Handlers.Buttons;
 using RiskManagement.DesktopUI.Handlers.Directories;
 using RiskManagement.DesktopUI.Helpers;
-using RiskManagement.DesktopUI.Rendering;
-using RiskManagement.Entities.Common;
 using RiskManagement.Entities.Company;
-using RiskManagement.Entities.Company.Warnings;
 using RiskManagement.Entities.Directory;
-using RiskManagement.Entities.Directory.Survey;
-using RiskManagement.Entities.Directory.Survey.Answer;
-using RiskManagement.Entities.Directory.Survey.Standard;
-using RiskManagement.Entities.File.Excel;
-using RiskManagement.Entities.Filter;
 using RiskManagement.Entities.Interfaces;
-using RiskManagement.Entities.Options;
 using RiskManagement.Reporting.Interfaces;
-using RiskManagement.Reporting.Interfaces.Services;
 
 namespace RiskManagement.DesktopUI
 {
     public partial class MainForm : Form, IUiProvider, IRepositoryProvider, IInfrastructureProvider, IGlobalProfStandardProvider
     {
-        private IDirectoryInputHandler[] _directoryInputHandlers;
-
         private async Task InitializeDirectoriesPartAsync()
         {
             _omitDirectoryChanges = !IsDirectoryMode;
@@ -72,7 +45,7 @@ namespace RiskManagement.DesktopUI
                 globalProfStandard.ClearInputOnItemSelect = false;
                 globalProfStandard.AutocompleteItems = _profStandardCodesAutoCompleteSource;
                 globalProfStandard.OnItemSelected += (_, args) => {
-                    var code = ProfStandardCode.FromString(args)?.Code;
+                    var code = ProfStandardCode.FromString(args)?.value;
 
                     if (code != null)
                     {
@@ -381,11 +354,12 @@ namespace RiskManagement.DesktopUI
             return res;
         }
 
-        private async Task SaveDirectoryAsync()
+        private async Task<bool> SaveDirectoryAsync()
         {
             try
             {
                 await _dangerRepository.SaveAsync(_danger);
+                await _directoryChangeService.CommitAsync();
                 
                 Invoke(() =>
                 {
@@ -393,12 +367,14 @@ namespace RiskManagement.DesktopUI
                     
                     FilterDangers();
                 });
+                return true;
             }
             catch (Exception exception)
             {
                 _logger.LogError(exception, $"Exception while saving danger {_danger.Id}");
                 
                 Invoke(()=> MessageBoxHelper.Error("Произошла ошибка сохранения данных"));
+                return false;
             }
         }
 

@@ -23,7 +23,6 @@ using RiskManagement.Entities.Directory;
 using RiskManagement.Reporting.Interfaces;
 using RiskManagement.Reporting.Interfaces.Abstractions;
 using Microsoft.Extensions.Configuration;
-using RiskManagement.DesktopUI.Dialogs.Commissions;
 
 namespace RiskManagement.DesktopUI
 {

@@ -183,10 +183,10 @@ namespace RiskManagement.DesktopUI
 
                     switch (companyTree.SelectedNode?.Tag)
                     {
-                        case Department:
+                        case Entities.Company.Department:
                             _departmentCommandGroup.CopyDepartmentCommand.Execute();
                             break;
-                        case Workplace:
+                        case Entities.Company.Workplace:
                             _workplaceCommandGroup.CopyWorkplaceCommand.Execute();
                             break;
                         case DangerWrapper:
@@ -204,13 +204,13 @@ namespace RiskManagement.DesktopUI
 
                     switch (companyTree.SelectedNode?.Tag)
                     {
-                        case Company:
+                        case Entities.Company.Company:
                             _companyCommandGroup.PasteDepartmentCommand.Execute();
                             break;
-                        case Department:
+                        case Entities.Company.Department:
                             _departmentCommandGroup.PasteWorkplaceCommand.Execute();
                             break;
-                        case Workplace:
+                        case Entities.Company.Workplace:
                             _workplaceCommandGroup.PasteWorkplaceDangerCommand.Execute();
                             break;
                     }
@@ -225,13 +225,13 @@ namespace RiskManagement.DesktopUI
 
                     switch (companyTree.SelectedNode?.Tag)
                     {
-                        case Company:
+                        case Entities.Company.Company:
                             _companyCommandGroup.PasteBatchDepartmentCommand.Execute();
                             break;
-                        case Department:
+                        case Entities.Company.Department:
                             _departmentCommandGroup.PasteBatchWorkplaceCommand.Execute();
                             break;
-                        case Workplace:
+                        case Entities.Company.Workplace:
                             _workplaceCommandGroup.PasteBatchWorkplaceDangerCommand.Execute();
                             break;
                     }
@@ -366,11 +366,11 @@ namespace RiskManagement.DesktopUI
             }
         }
 
-        private async Task SaveCompanyAsync()
+        private async Task<bool> SaveCompanyAsync()
         {
             if (_company is null)
             {
-                return;
+                return false;
             }
 
             try
@@ -393,6 +393,7 @@ namespace RiskManagement.DesktopUI
 
                     RefreshButtonsAvailability();
                 }));
+                return true;
             }
             catch (Exception exception)
             {
@@ -401,6 +402,7 @@ namespace RiskManagement.DesktopUI
                 {
                     MessageBoxHelper.Error("Произошла ошибка сохранения данных");
                 }));
+                return false;
             }
         }
 

@@ -115,7 +115,7 @@ namespace RiskManagement.DesktopUI
                 var profStandardCodeInfo = ProfStandardCode.FromString(e);
                 var profStandardCode = profStandardCodeInfo == null
                     ? _profStandardRepository.Get(p => p.Value == e)
-                    : _profStandardRepository.Get(p => p.Value == profStandardCodeInfo.Value.Value);
+                    : _profStandardRepository.Get(p => p.Value == profStandardCodeInfo.Value.value);
                 if (_workplace.ProfStandardCode == null)
                 {
                     _workplace.ProfStandardCode = profStandardCode;
@@ -139,7 +139,7 @@ namespace RiskManagement.DesktopUI
                 var textDangerInfo = Danger.FromString(args);
                 var selectedDanger = textDangerInfo == null
                     ? null
-                    : _dangerRepository.Suggest(textDangerInfo.Value.Value, o => !o.IsArchived).FirstOrDefault();
+                    : _dangerRepository.Suggest(textDangerInfo.Value.value, o => !o.IsArchived).FirstOrDefault();
                 if (selectedDanger == null)
                 {
                     return;
@@ -156,7 +156,7 @@ namespace RiskManagement.DesktopUI
                     {
                         return;
                     }
-                    var selectedDanger = _dangerRepository.Suggest(textDangerInfo?.Value, o => !o.IsArchived).FirstOrDefault();
+                    var selectedDanger = _dangerRepository.Suggest(textDangerInfo?.value, o => !o.IsArchived).FirstOrDefault();
                     if (selectedDanger == null || _workplace == null)
                     {
                         return;

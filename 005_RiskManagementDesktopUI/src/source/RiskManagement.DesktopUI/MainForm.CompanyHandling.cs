@@ -37,54 +37,54 @@ namespace RiskManagement.DesktopUI
                     FillNode(
                         items: company.Departments.OrderBy(static o => o.Name),
                         node: node,
-                        displayTextFunc: static o => o.Name,
-                        addNewNodeAction: o =>
+                        getNodeName: static o => o.Name,
+                        onNodeAdd: o =>
                         {
                             newNodes.Add(o);
                             BuildTree(companies, o, newNodes);
                         },
-                        refreshNodeAction: o =>
+                        onNodeEdit: o =>
                         {
                             BuildTree(companies, o, newNodes);
                         },
-                        attachAction: null,
-                        addWhenItemsIsEmpty: true);
+                        onNodeRemove: null,
+                        checkExistence: true);
                 }
                 else if (node.Tag is Department department)
                 {
                     FillNode(
                         items: department.Workplaces.OrderBy(static o => o.Name),
                         node: node,
-                        displayTextFunc: static o => o.Name,
-                        addNewNodeAction: o =>
+                        getNodeName: static o => o.Name,
+                        onNodeAdd: o =>
                         {
                             newNodes.Add(o);
                             BuildTree(companies, o, newNodes);
                         },
-                        refreshNodeAction: o =>
+                        onNodeEdit: o =>
                         {
                             BuildTree(companies, o, newNodes);
                         },
-                        attachAction: null,
-                        addWhenItemsIsEmpty: true);
+                        onNodeRemove: null,
+                        checkExistence: true);
                 }
                 else if (node.Tag is Workplace workplace)
                 {
                     FillNode(
                         items: workplace.Dangers.OrderBy(static o => o.Name),
                         node: node,
-                        displayTextFunc: static o => o.Name,
-                        addNewNodeAction: o =>
+                        getNodeName: static o => o.Name,
+                        onNodeAdd: o =>
                         {
                             newNodes.Add(o);
                             BuildTree(companies, o, newNodes);
                         },
-                        refreshNodeAction: o =>
+                        onNodeEdit: o =>
                         {
                             BuildTree(companies, o, newNodes);
                         },
-                        attachAction: null,
-                        addWhenItemsIsEmpty: false);
+                        onNodeRemove: null,
+                        checkExistence: false);
                 }
             }
 

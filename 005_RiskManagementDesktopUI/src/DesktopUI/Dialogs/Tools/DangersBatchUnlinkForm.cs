@@ -65,7 +65,7 @@ public class DangersBatchUnlinkForm : Form
         profStandardFilter.OnItemSelected += (_, args) =>
         {
             CheckMatchInListBox(profStandards,
-            ProfStandardCode.FromString(args)?.Value,
+            ProfStandardCode.FromString(args)?.alias,
                 static (ProfStandardCode x) => x.Description);
 
             RefreshMassCheckBox(profStandards, checkProfstandards, profStandardSelectionIndicatorLabel);

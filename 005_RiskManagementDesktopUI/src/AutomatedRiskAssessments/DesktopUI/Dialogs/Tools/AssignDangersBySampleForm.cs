@@ -71,7 +71,7 @@ public class AssignDangersBySampleForm : Form
                 return;
             }
 
-            _sourceProfStandard = _profStandardRepository.Get(code.Value.Code);
+            _sourceProfStandard = _profStandardRepository.Get(code.Value.value);
             FillSourceDangers(_sourceProfStandard.Dangers.ToArray());
 
             UpdateInputAvailability();
@@ -86,7 +86,7 @@ public class AssignDangersBySampleForm : Form
                 return;
             }
 
-            ProfStandard = _profStandardRepository.Get(code.Value.Code);
+            ProfStandard = _profStandardRepository.Get(code.Value.value);
 
             FillTargetDangers();
             UpdateInputAvailability();

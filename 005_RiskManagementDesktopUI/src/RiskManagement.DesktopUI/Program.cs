@@ -1,0 +1,101 @@
+using System.IO;
+using System.Reflection;
+using Awesome.Net.WritableOptions;
+using MelviZo.Infrastructure.ReportGenerationService.Impl;
+using MelviZo.Infrastructure.ReportGenerationService.Interfaces;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Modules.Interfaces;
+using RiskManagement.Application.Implementation;
+using RiskManagement.Application.Interfaces.Options;
+using RiskManagement.DataAccess.Interfaces;
+using RiskManagement.DesktopUI.Hooks;
+
+namespace RiskManagement.DesktopUI;
+
+public static class Program
+{
+    /// <summary> Файл настроек рядом с программой. </summary>
+    public const string SETTINGS_FILE = "appsettings.json";
+
+    private static readonly string AppFolder = AppDomain.CurrentDomain.BaseDirectory;
+
+    [STAThread]
+    private static void Main()
+    {
+        System.Windows.Forms.Application.EnableVisualStyles();
+        System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+
+        var services = new ServiceCollection();
+        ConfigureServices(services, LoadConfiguration(AppFolder));
+
+        using var provider = services.BuildServiceProvider();
+        using var scope = provider.CreateScope();
+
+        System.Windows.Forms.Application.Run(CreateMainForm(scope.ServiceProvider));
+    }
+
+    /// <summary> Читает настройки из файла <see cref="SETTINGS_FILE"/> в указанной папке. </summary>
+    public static IConfigurationRoot LoadConfiguration(string folder)
+    {
+        return new ConfigurationBuilder()
+            .SetBasePath(folder)
+            .AddJsonFile(SETTINGS_FILE, optional: false, reloadOnChange: true)
+            .Build();
+    }
+
+    /// <summary> Регистрирует службы программы и главное окно. </summary>
+    public static IServiceCollection ConfigureServices(IServiceCollection services, IConfiguration configuration)
+    {
+        var connectionString = ResolveDataSource(configuration.GetConnectionString("Default"));
+        var libreOfficeHome = configuration["LibreOfficeHome"];
+
+        services.AddLogging(builder => builder.AddConfiguration(configuration.GetSection("Logging")).AddConsole())
+            .AddRiskManagementDal(connectionString)
+            .AddRiskManagement()
+            .AddSingleton<IReportGenerationService>(sp => new ReportGenerationService(sp.GetRequiredService<ILoggerFactory>(), libreOfficeHome));
+
+        foreach (var file in Directory.GetFiles(AppFolder, "Module.*.dll"))
+        {
+            foreach (var type in Assembly.LoadFrom(file).GetTypes()
+                         .Where(o => o.IsClass && !o.IsAbstract && typeof(IModuleServiceRegistrator).IsAssignableFrom(o)))
+            {
+                ((IModuleServiceRegistrator)Activator.CreateInstance(type)).Register(services);
+            }
+        }
+
+        services.ConfigureWritableOptions<SessionOptions>(configuration.GetSection(nameof(SessionOptions)), SETTINGS_FILE);
+
+        return services.AddSingleton<GlobalKeyboardHook>()
+            .AddTransient<MainForm>();
+    }
+
+    /// <summary> Прогревает кэш данных (с миграцией базы) и создаёт главное окно. </summary>
+    public static MainForm CreateMainForm(IServiceProvider provider)
+    {
+        var logger = provider.GetRequiredService<ILogger<MainForm>>();
+        var cacheHeater = provider.GetRequiredService<IDalCacheHeater>();
+        cacheHeater.DurableMigrationsDiscovered += (_, migrations) =>
+            logger.LogInformation("Длительное обновление базы данных: {Migrations}", string.Join(", ", migrations));
+        cacheHeater.WarmUp();
+
+        var mainForm = provider.GetRequiredService<MainForm>();
+        mainForm.SetUser(Environment.UserName);
+
+        return mainForm;
+    }
+
+    /// <summary> Относительный путь к файлу базы отсчитывается от папки программы. </summary>
+    private static string ResolveDataSource(string connectionString)
+    {
+        var builder = new SqliteConnectionStringBuilder(connectionString);
+        if (builder.DataSource != ":memory:" && !Path.IsPathRooted(builder.DataSource))
+        {
+            builder.DataSource = Path.Combine(AppFolder, builder.DataSource);
+        }
+
+        return builder.ToString();
+    }
+}

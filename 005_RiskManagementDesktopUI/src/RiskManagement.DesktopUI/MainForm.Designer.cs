@@ -165,25 +165,25 @@ public partial class MainForm
         panel4.Dock = DockStyle.Top;
         panel4.Location = new Point(0, 0);
         panel4.Name = "panel4";
-        panel4.Size = new Size(1264, 28);
+        panel4.Padding = new Padding(0, 2, 2, 2);
+        panel4.Size = new Size(1264, 30);
         panel4.TabIndex = 0;
         // 
         // toolStrip
         // 
-        toolStrip.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-        toolStrip.Dock = DockStyle.None;
+        toolStrip.Dock = DockStyle.Fill;
         toolStrip.GripStyle = ToolStripGripStyle.Hidden;
         toolStrip.Items.AddRange(new ToolStripItem[] { assignDangersBySample, dangersBatchAssign, createProfStandardBySample, dangersBatchUnlink, toolStripSeparator1, toolStripLabel1 });
-        toolStrip.Location = new Point(0, 0);
+        toolStrip.Location = new Point(0, 2);
         toolStrip.Name = "toolStrip";
-        toolStrip.Size = new Size(822, 27);
+        toolStrip.Size = new Size(913, 26);
         toolStrip.TabIndex = 0;
         // 
         // assignDangersBySample
         // 
         assignDangersBySample.DisplayStyle = ToolStripItemDisplayStyle.Text;
         assignDangersBySample.Name = "assignDangersBySample";
-        assignDangersBySample.Text = "Назначить опасности по образцу";
+        assignDangersBySample.Text = "Опасности по образцу";
         assignDangersBySample.Click += assignDangersBySample_Click;
         assignDangersBySample.ToolTipText = "Назначить профстандарту опасности другого профстандарта";
         // 
@@ -191,22 +191,25 @@ public partial class MainForm
         // 
         dangersBatchAssign.DisplayStyle = ToolStripItemDisplayStyle.Text;
         dangersBatchAssign.Name = "dangersBatchAssign";
-        dangersBatchAssign.Text = "Назначить опасности профстандартам";
+        dangersBatchAssign.Text = "Назначение опасностей";
         dangersBatchAssign.Click += dangersBatchAssign_Click;
+        dangersBatchAssign.ToolTipText = "Назначить выбранные опасности выбранным профстандартам";
         // 
         // createProfStandardBySample
         // 
         createProfStandardBySample.DisplayStyle = ToolStripItemDisplayStyle.Text;
         createProfStandardBySample.Name = "createProfStandardBySample";
-        createProfStandardBySample.Text = "Создать профстандарт по образцу";
+        createProfStandardBySample.Text = "Профстандарт по образцу";
         createProfStandardBySample.Click += createProfStandardBySample_Click;
+        createProfStandardBySample.ToolTipText = "Создать профстандарт по образцу другого профстандарта";
         // 
         // dangersBatchUnlink
         // 
         dangersBatchUnlink.DisplayStyle = ToolStripItemDisplayStyle.Text;
         dangersBatchUnlink.Name = "dangersBatchUnlink";
-        dangersBatchUnlink.Text = "Удалить связи опасностей";
+        dangersBatchUnlink.Text = "Удаление связей";
         dangersBatchUnlink.Click += dangersBatchUnlink_Click;
+        dangersBatchUnlink.ToolTipText = "Удалить связи опасностей с выбранными профстандартами";
         // 
         // toolStripSeparator1
         // 
@@ -220,22 +223,22 @@ public partial class MainForm
         // 
         // globalProfStandard
         // 
-        globalProfStandard.Anchor = AnchorStyles.Top | AnchorStyles.Right;
         globalProfStandard.AutocompleteItems = null;
         globalProfStandard.ClearInputOnItemSelect = true;
-        globalProfStandard.Location = new Point(826, 2);
+        globalProfStandard.Dock = DockStyle.Right;
+        globalProfStandard.Location = new Point(913, 2);
         globalProfStandard.Name = "globalProfStandard";
         globalProfStandard.Placeholder = "Начните ввод...";
-        globalProfStandard.Size = new Size(402, 23);
+        globalProfStandard.Size = new Size(320, 23);
         globalProfStandard.TabIndex = 1;
         toolTip.SetToolTip(globalProfStandard, "Профстандарт, которому назначаются опасности справочника");
         // 
         // dropGlobalProfStandard
         // 
-        dropGlobalProfStandard.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-        dropGlobalProfStandard.Location = new Point(1232, 1);
+        dropGlobalProfStandard.Dock = DockStyle.Right;
+        dropGlobalProfStandard.Location = new Point(1233, 2);
         dropGlobalProfStandard.Name = "dropGlobalProfStandard";
-        dropGlobalProfStandard.Size = new Size(27, 25);
+        dropGlobalProfStandard.Size = new Size(29, 24);
         dropGlobalProfStandard.TabIndex = 2;
         dropGlobalProfStandard.Text = "X";
         toolTip.SetToolTip(dropGlobalProfStandard, "Сбросить профстандарт");

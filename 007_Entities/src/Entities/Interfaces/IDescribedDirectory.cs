@@ -1,0 +1,6 @@
+namespace RiskManagement.Entities.Interfaces;
+
+public interface IDescribedDirectory : IDirectoryItem
+{
+    string? Description { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace RiskManagement.Entities.Interfaces;
+
+public interface IDirectoryItem
+{
+    ulong Id { get; }
+}

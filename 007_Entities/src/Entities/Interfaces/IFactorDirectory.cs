@@ -1,0 +1,6 @@
+namespace RiskManagement.Entities.Interfaces;
+
+public interface IFactorDirectory : IDirectoryItem
+{
+    double Factor { get; set; }
+}

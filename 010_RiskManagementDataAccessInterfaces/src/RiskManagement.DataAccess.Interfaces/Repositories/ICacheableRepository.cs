@@ -1,0 +1,6 @@
+namespace RiskManagement.DataAccess.Interfaces.Repositories;
+
+public interface ICacheableRepository<T>
+{
+    void Invalidate();
+}

@@ -5,6 +5,6 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Interfaces
 {
     public interface IReportGenerationService
     {
-        Task<Report[]> ProcessAsync(Template template, IReportElement[] elements, ReportOutputFormat format);
+        Task<Report[]> ProcessAsync(Template template, IReportElement[] elements, ReportOutputFormat format = ReportOutputFormat.Docx);
     }
 }

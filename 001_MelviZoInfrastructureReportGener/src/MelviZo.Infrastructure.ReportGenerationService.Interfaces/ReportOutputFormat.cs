@@ -6,7 +6,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Interfaces
     public enum ReportOutputFormat
     {
         None = 0,
-        Doc = 1,
+        Docx = 1,
         Pdf = 2
     }
 }

@@ -7,7 +7,7 @@ namespace MelviZo.Infrastructure.Common.Helpers
         private static Regex _reInvalidPathSymbols = new Regex(@"[-~`!@#$%^&*\(\)+|\\\/\[\]\{\}:\""<>?.]");
         private static string _invalidSymbolReplacer = "_";
 
-        public static string GetValidFileName(string input)
+        public static string GetValidFileName(this string input)
         {
             return _reInvalidPathSymbols.Replace(input, _invalidSymbolReplacer);
         }

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using MelviZo.Infrastructure.Common.Extensions;
-using MelviZo.Infrastructure.ReportGenerationService.Exceptions;
+using MelviZo.Infrastructure.ReportGenerationService.Interfaces.Exceptions;
 
 namespace MelviZo.Infrastructure.ReportGenerationService.Impl
 {
@@ -102,6 +102,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                                 + "--convert-to pdf:writer_pdf_Export "
                                 + "--outdir " + _tmpPath + " "
                                 + inputFileName,
+                    UseShellExecute = false,
                     RedirectStandardError = true,
                     RedirectStandardOutput = true,
                     CreateNoWindow = true

@@ -54,7 +54,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                             ));
                         }
 
-                        if (format.HasFlag(ReportOutputFormat.PDF))
+                        if (format.HasFlag(ReportOutputFormat.Pdf))
                         {
                             using (var loWrapper = new LibreOfficeWrapper(_libreOfficeHome))
                             {
@@ -64,7 +64,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                                     await pdfStream.CopyToAsync(resultMemoryStream);
                                     resultMemoryStream.Seek(0, SeekOrigin.Begin);
                                     res.Add(new Report(
-                                        ReportOutputFormat.PDF,
+                                        ReportOutputFormat.Pdf,
                                         template.Name,
                                         resultMemoryStream.ToArray()
                                     ));

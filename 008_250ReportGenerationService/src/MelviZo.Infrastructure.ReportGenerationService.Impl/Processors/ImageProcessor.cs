@@ -29,7 +29,7 @@ internal class ImageProcessor : AElementProcessor<ImageElement>, IReportElementP
     public void Process(BookmarkDescriptor bookmarkDescriptor, WordprocessingDocument wordDoc)
     {
         if (!_element.HasData)
-            throw new MissingDataException("Element image is empty", _element.Name);
+            throw new MissingDataException("Element image is empty", _element.Name, MissingDataException.MissingDataKind.Image);
 
         var imagePart = wordDoc.MainDocumentPart.AddImagePart(ImagePartType.Gif);
         
@@ -73,7 +73,7 @@ internal class ImageProcessor : AElementProcessor<ImageElement>, IReportElementP
 
         var element = CreateOpenXmlImageElement(rId, _element, width, height, wDpi, hDpi);
 
-        var wordCtrl = new Run(element);
+        var wordCtrl = new DocumentFormat.OpenXml.Wordprocessing.Run(element);
         bookmarkDescriptor.StartContainer.InsertBeforeSelf(wordCtrl);
 
         foreach (var artefact in bookmarkDescriptor.Artifacts)

@@ -1,6 +1,6 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
-using MelviZo.Infrastructure.ReportGenerationService.Exceptions;
+using MelviZo.Infrastructure.ReportGenerationService.Interfaces.Exceptions;
 using MelviZo.Infrastructure.ReportGenerationService.Interfaces.Elements;
 using Microsoft.Extensions.Logging;
 

@@ -37,6 +37,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl.Processors
                 };
                 var shading = new Shading
                 {
+                    Val = ShadingPatternValues.Clear,
                     Fill = $"{_element.Color.R:X2}{_element.Color.G:X2}{_element.Color.B:X2}"
                 };
                 if (bookmarkDescriptor.Start.Parent?.Parent is TableCell tableCell)

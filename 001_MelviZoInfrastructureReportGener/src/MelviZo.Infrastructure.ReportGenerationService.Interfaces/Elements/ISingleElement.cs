@@ -1,0 +1,6 @@
+namespace MelviZo.Infrastructure.ReportGenerationService.Interfaces.Elements
+{
+    public interface ISingleElement : IReportElement
+    {
+    }
+}

@@ -144,7 +144,7 @@ namespace RiskManagement.DesktopUI.Handlers.Workplace
         /// True, если обработчик способен обрабатывать справочник, иначе - false.
         /// </returns>
         protected override bool CanHandleDirectoryItem<TDirectoryItemType>()
-            => typeof(TDirectoryItemType) == typeof(MeasureWrapper);
+            => typeof(TDirectoryItemType) == typeof(Measure);
 
         #endregion
     }

@@ -1,0 +1,92 @@
+using RiskManagement.Application.Implementation.Enums;
+using RiskManagement.DataAccess.Interfaces.Repositories;
+using RiskManagement.DesktopUI.Abstractions;
+using RiskManagement.DesktopUI.Controls;
+using RiskManagement.Entities.Directory;
+using RiskManagement.Entities.Interfaces;
+
+namespace RiskManagement.DesktopUI.Handlers.Directories;
+
+/// <summary>
+/// Реализует методы обработки ввода для компонента коды профстандартов, обрабатывая все события ввода для данного компонента.
+/// </summary>
+internal class ProfStandardCodeInputHandler : ADirectoryInputHandler<Danger, ProfStandardCode>
+{
+    /// <summary>
+    /// Основной конструктор.
+    /// </summary>
+    /// <param name="directoryRepository">Репозиторий профстандартов.</param>
+    /// <param name="input">Компонент группового ввода элементов справочника.</param>
+    /// <param name="autoCompleteSource">Коллекция строк «код: описание» для автозаполнения.</param>
+    /// <param name="dangerProvider">Функция, отдающая объект опасности, коды которой изменяются при вводе.</param>
+    /// <param name="dangerChangeHandler">Метод, который будет вызван после завершения ввода. Может отсутствовать.</param>
+    public ProfStandardCodeInputHandler(IExtendedDirectoryRepository<ProfStandardCode> directoryRepository,
+        DirectoryItemGroup input,
+        AutoCompleteStringCollection autoCompleteSource,
+        Func<Danger> dangerProvider,
+        Action<IDirectoryItem, DirectoryItemChangeType> dangerChangeHandler)
+            : base(directoryRepository, input, autoCompleteSource, dangerProvider, dangerChangeHandler)
+    {
+    }
+
+    /// <summary>
+    /// Добавляет код профстандарта к опасности, если его там нет, и сообщает об изменении.
+    /// </summary>
+    public override bool AddItemIfNone(object item)
+    {
+        if (Danger is null || item is not ProfStandardCode code || Danger.ProfStandardCodes.Any(o => o.Id == code.Id))
+            return false;
+
+        Danger.ProfStandardCodes.Add(code);
+
+        RefreshInputItemsInternal();
+
+        _changeHandler?.Invoke(code, DirectoryItemChangeType.Add);
+
+        return true;
+    }
+
+    protected override void RefreshInputItemsInternal()
+        => _input.SetItems(Danger.ProfStandardCodes.ToArray());
+
+    /// <summary>
+    /// Добавляет существующий код профстандарта; текст подсказки имеет вид «код: описание».
+    /// </summary>
+    protected override void Input_OnAdd(object sender, string e)
+    {
+        var code = ProfStandardCode.FromString(e)?.Item1;
+        var directoryItem = _directoryRepository.Get(string.IsNullOrWhiteSpace(code) ? e : code);
+        if (directoryItem is null)
+            return;
+
+        // Отмена добавления, если код уже связан с опасностью
+        if (Danger.ProfStandardCodes.Any(o => o.Id == directoryItem.Id))
+            return;
+
+        Danger.ProfStandardCodes.Add(directoryItem);
+
+        RefreshInputItemsInternal();
+
+        _changeHandler?.Invoke(directoryItem, DirectoryItemChangeType.Add);
+    }
+
+    /// <summary>
+    /// Коды профстандартов в справочнике опасностей не редактируются.
+    /// </summary>
+    protected override void Input_OnEdit(object sender, EventArgs e)
+    {
+    }
+
+    protected override void Input_OnDelete(object sender, EventArgs e)
+    {
+        var directoryItem = _input.SelectedItem as ProfStandardCode;
+        Danger.ProfStandardCodes.Remove(directoryItem);
+
+        RefreshInputItemsInternal();
+
+        _changeHandler?.Invoke(directoryItem, DirectoryItemChangeType.Delete);
+    }
+
+    protected override bool CanHandleDirectoryItem<TDirectoryItemType>()
+        => typeof(TDirectoryItemType) == typeof(ProfStandardCode);
+}

@@ -40,7 +40,7 @@ namespace RiskManagement.DesktopUI {
         #region
         public Boolean HasItem<T>()
         {
-            return _items.Any() && _items.Last() is T;
+            return _items.Any() && _items.First() is T;
         }
 
         public IReadOnlyCollection<object> Items

@@ -39,7 +39,7 @@ public class DirectoryItemGroup : GroupBox
         _add = new Button { Name = "addButton", Text = "+", Dock = DockStyle.Right, Width = 28 };
         _edit = new Button { Name = "editButton", Text = "✎", Location = new Point(3, 2), Size = new Size(25, 25) };
         _delete = new Button { Name = "deleteButton", Text = "✕", Location = new Point(3, 30), Size = new Size(25, 25) };
-        _items = new ListBox { Name = "items", Dock = DockStyle.Fill, IntegralHeight = false };
+        _items = new ListBox { Name = "items", Dock = DockStyle.Fill, IntegralHeight = false, BackColor = SystemColors.Window };
 
         toolTip.SetToolTip(_add, "Добавить");
         toolTip.SetToolTip(_edit, "Изменить");

@@ -139,7 +139,7 @@ public class ReportProviderSelectionForm : Form
         // 
         // ReportProviderSelectionForm
         // 
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         ClientSize = new Size(373, 119);
         Controls.Add(cancel);

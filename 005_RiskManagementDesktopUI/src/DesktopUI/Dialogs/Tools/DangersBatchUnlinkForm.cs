@@ -286,7 +286,7 @@ public class DangersBatchUnlinkForm : Form
         // 
         // DangersBatchUnlinkForm
         // 
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         ClientSize = new Size(716, 408);
         Controls.Add(groupBox2);

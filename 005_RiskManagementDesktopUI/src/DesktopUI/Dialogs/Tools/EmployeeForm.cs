@@ -139,7 +139,7 @@ public class EmployeeForm : Form
         // 
         // EmployeeForm
         // 
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         ClientSize = new Size(431, 127);
         Controls.Add(cancel);

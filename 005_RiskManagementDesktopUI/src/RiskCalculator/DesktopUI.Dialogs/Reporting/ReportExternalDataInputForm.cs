@@ -95,7 +95,7 @@ namespace DesktopUI.Dialogs.Reporting {
             // 
             // ReportExternalDataInputForm
             // 
-            AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
+            AutoScaleDimensions = new System.Drawing.SizeF(7F, 14F);
             AutoScaleMode = AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(300, 116);
             Controls.Add(button1);

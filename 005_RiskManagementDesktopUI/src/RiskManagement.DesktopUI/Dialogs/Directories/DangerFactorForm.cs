@@ -142,7 +142,7 @@ public class DangerFactorForm : Form
         // DangerFactorForm
         // 
         AcceptButton = okButton;
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         CancelButton = cancelButton;
         ClientSize = new Size(484, 289);

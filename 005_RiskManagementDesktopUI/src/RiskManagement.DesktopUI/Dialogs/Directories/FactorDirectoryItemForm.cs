@@ -155,7 +155,7 @@ public class FactorDirectoryItemForm : Form
         // FactorDirectoryItemForm
         // 
         AcceptButton = okButton;
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         CancelButton = cancelButton;
         ClientSize = new Size(484, 113);

@@ -106,7 +106,7 @@ public class SimpleDirectoryItemForm : Form
         // SimpleDirectoryItemForm
         // 
         AcceptButton = okButton;
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         CancelButton = cancelButton;
         ClientSize = new Size(484, 85);

@@ -246,7 +246,7 @@ public class CreateProfStandardBySample : Form
         // 
         // CreateProfStandardBySample
         // 
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         CancelButton = cancel;
         ClientSize = new Size(684, 437);

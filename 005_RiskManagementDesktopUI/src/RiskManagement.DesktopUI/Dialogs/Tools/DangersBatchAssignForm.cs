@@ -309,7 +309,7 @@ public class DangersBatchAssignForm : Form
         // 
         // DangersBatchAssignForm
         // 
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         CancelButton = cancel;
         ClientSize = new Size(884, 501);

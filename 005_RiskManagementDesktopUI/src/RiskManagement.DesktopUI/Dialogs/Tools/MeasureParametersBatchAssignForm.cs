@@ -278,7 +278,7 @@ public class MeasureParametersBatchAssignForm : Form
         // 
         // MeasureParametersBatchAssignForm
         // 
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         ClientSize = new Size(784, 451);
         Controls.Add(groupBox1);

@@ -383,7 +383,7 @@ public class AssignDangersBySampleForm : Form
         // 
         // AssignDangersBySampleForm
         // 
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         ClientSize = new Size(917, 522);
         Controls.Add(panel1);

@@ -199,7 +199,7 @@ public class CompanyChartsForm : Form
         // 
         // CompanyChartsForm
         // 
-        AutoScaleDimensions = new SizeF(7F, 15F);
+        AutoScaleDimensions = new SizeF(7F, 14F);
         AutoScaleMode = AutoScaleMode.Font;
         ClientSize = new Size(884, 561);
         Controls.Add(charts);

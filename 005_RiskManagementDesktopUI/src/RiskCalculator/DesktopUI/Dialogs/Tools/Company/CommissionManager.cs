@@ -418,7 +418,7 @@ namespace RiskManagement.DesktopUI.Dialogs.Tools.Company {
       // 
       // CommissionManager
       // 
-      AutoScaleDimensions = new SizeF(7F, 15F);
+      AutoScaleDimensions = new SizeF(7F, 14F);
       AutoScaleMode = AutoScaleMode.Font;
       ClientSize = new Size(849, 418);
       Controls.Add(label2);

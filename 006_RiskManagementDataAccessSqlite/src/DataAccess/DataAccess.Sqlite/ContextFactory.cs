@@ -61,7 +61,7 @@ namespace RiskManagement.DataAccess.Sqlite
             var asm = AppDomain.CurrentDomain.GetAssemblies();
             var markerType = typeof(IDurableDatabaseUpdate);
             var migrationTypeNames = asm
-                .SelectMany(o => o.GetTypes().Where(p => p.IsClass && p.IsAssignableTo(markerType)))
+                .SelectMany(o => o.GetTypes().Where(p => p.IsClass && markerType.IsAssignableFrom(p)))
               
                 .Select(o => o.Name);
             var selection = migrations.Where(o => migrationTypeNames.Contains(o)).ToArray() ;

@@ -2,8 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
-using RiskManagement.Domain.Company;
-using RiskManagement.Domain.Directory;
 using System;
 
 namespace RiskManagement.DataAccess.Sqlite.Migrations

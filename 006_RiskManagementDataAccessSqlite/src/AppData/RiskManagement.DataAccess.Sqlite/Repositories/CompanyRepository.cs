@@ -116,4 +116,9 @@ internal class CompanyRepository: ISearchableRepository<Company>, ICacheableRepo
                 .ToArray();
         }
     }
+
+    public void Invalidate()
+    {
+        // компании не кэшируются: сбрасывать нечего
+    }
 }

@@ -1,0 +1,10 @@
+namespace RiskManagement.Reporting.Interfaces.Enums;
+
+public enum RiskLevel
+{
+    Low,
+    Minor,
+    Major,
+    Severe,
+    Critical
+}

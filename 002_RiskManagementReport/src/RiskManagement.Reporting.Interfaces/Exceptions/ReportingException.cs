@@ -1,0 +1,12 @@
+namespace RiskManagement.Reporting.Interfaces.Exceptions;
+
+public class ReportingException : Exception
+{
+    public ReportingException(string msg) : base(msg)
+    {
+    }
+
+    public ReportingException(string msg, Exception inner) : base(msg, inner)
+    {
+    }
+}

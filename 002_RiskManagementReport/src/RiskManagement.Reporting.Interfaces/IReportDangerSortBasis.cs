@@ -1,0 +1,6 @@
+namespace RiskManagement.Reporting.Interfaces;
+
+public interface IReportDangerSortBasis
+{
+    double Value { get; }
+}

@@ -5,7 +5,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Interfaces.Elements
     public class ColoredFieldElement : ISingleElement
     {
         public string Name { get; }
-        public bool HasData => !string.IsNullOrWhiteSpace(Value);
+        public bool HasData => !string.IsNullOrWhiteSpace(Value) || !Color.IsEmpty;
 
         public string Value { get; }
 

@@ -65,13 +65,13 @@ internal class EstimationCardReportBuilder : IReportBuilder
         {
             var template = new MelviZo.Infrastructure.ReportGenerationService.Interfaces.Template(Report.Name, templateBinary);
 
-            var reports = await _reportGenerationService.ProcessAsync(template, GetMarks(card, externalData), ReportOutputFormat.Pdf);
+            var reports = await _reportGenerationService.ProcessAsync(template, GetMarks(card, externalData), ReportOutputFormat.Docx);
 
             var directory = Path.GetTempPath();
 
             foreach (var report in reports)
             {
-                var outputFileName = Path.Combine(directory, ($"Карта_оценки__подразделение_{card.Department.Name}__номер_{card.Number}__место_{card.Workplace.WorkplaceName}".GetValidFileName() + ".docx").ToUniqueName(() => result));
+                var outputFileName = Path.Combine(directory, $"Карта_оценки__подразделение_{card.Department.Name}__номер_{card.Number}__место_{card.Workplace.WorkplaceName}".GetValidFileName() + ".docx").ToUniqueName(() => result);
 
                 await File.WriteAllBytesAsync(outputFileName, report.Body);
 

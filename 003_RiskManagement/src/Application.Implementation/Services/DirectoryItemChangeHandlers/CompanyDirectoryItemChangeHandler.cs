@@ -16,7 +16,7 @@ public class CompanyDirectoryItemChangeHandler
     /// <param name="changeType">Тип внесенного в справочник изменения.</param>
     public void Handle(Company? company, IDirectoryItem item, DirectoryItemChangeType changeType)
     {
-        if (company is null || changeType != DirectoryItemChangeType.Update)
+        if (company is null || changeType != DirectoryItemChangeType.Edit)
             return;
 
         switch (item)

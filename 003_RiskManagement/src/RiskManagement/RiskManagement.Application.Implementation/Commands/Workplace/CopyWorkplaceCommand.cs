@@ -17,4 +17,10 @@ internal class CopyWorkplaceCommand : ICommand
     {
         _uiProvider.CopyPasteBuffer.Push(_uiProvider.Workplace);
     }
+
+    public Task ExecuteAsync()
+    {
+        Execute();
+        return Task.CompletedTask;
+    }
 }

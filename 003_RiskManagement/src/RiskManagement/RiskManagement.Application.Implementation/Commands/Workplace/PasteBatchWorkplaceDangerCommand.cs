@@ -50,4 +50,10 @@ internal class PasteBatchWorkplaceDangerCommand : ICommand
         _uiProvider.ShowWorkplaceDanger(selected.First());
         _uiProvider.SetDirty();
     }
+
+    public Task ExecuteAsync()
+    {
+        Execute();
+        return Task.CompletedTask;
+    }
 }

@@ -49,4 +49,10 @@ internal class PasteWorkplaceDangerCommand : ICommand
         _uiProvider.ShowWorkplaceDanger(mapped);
         _uiProvider.SetDirty();
     }
+
+    public Task ExecuteAsync()
+    {
+        Execute();
+        return Task.CompletedTask;
+    }
 }

@@ -17,4 +17,10 @@ internal class CopyWorkplaceDangerCommand : ICommand
     {
         _uiProvider.CopyPasteBuffer.Push(_uiProvider.WorkplaceDanger);
     }
+
+    public Task ExecuteAsync()
+    {
+        Execute();
+        return Task.CompletedTask;
+    }
 }

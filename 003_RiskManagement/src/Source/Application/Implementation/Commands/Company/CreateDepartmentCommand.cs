@@ -37,4 +37,10 @@ internal class CreateDepartmentCommand : ICommand
 		_uiProvider.ShowDepartment(department);
 		_uiProvider.SetDirty();
 	}
+
+	public Task ExecuteAsync()
+	{
+		Execute();
+		return Task.CompletedTask;
+	}
 }

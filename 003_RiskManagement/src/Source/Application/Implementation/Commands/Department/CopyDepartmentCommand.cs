@@ -6,6 +6,8 @@ internal class CopyDepartmentCommand : ICommand
 {
 	private readonly IUiProvider _uiProvider;
 
+	public bool Available => _uiProvider.Department != null;
+
 	public CopyDepartmentCommand(IUiProvider uiProvider)
 	{
 		_uiProvider = uiProvider;
@@ -14,5 +16,11 @@ internal class CopyDepartmentCommand : ICommand
 	public void Execute()
 	{
 		_uiProvider.CopyPasteBuffer.Push(_uiProvider.Department);
+	}
+
+	public Task ExecuteAsync()
+	{
+		Execute();
+		return Task.CompletedTask;
 	}
 }

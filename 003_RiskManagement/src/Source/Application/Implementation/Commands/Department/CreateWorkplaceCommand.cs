@@ -30,4 +30,10 @@ internal class CreateWorkplaceCommand : ICommand
 		_uiProvider.ShowWorkplace(workplace);
 		_uiProvider.SetDirty();
 	}
+
+	public Task ExecuteAsync()
+	{
+		Execute();
+		return Task.CompletedTask;
+	}
 }

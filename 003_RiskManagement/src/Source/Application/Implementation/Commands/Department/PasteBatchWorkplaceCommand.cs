@@ -46,4 +46,10 @@ internal class PasteBatchWorkplaceCommand : ICommand
 		_uiProvider.ShowWorkplace(newItems.First());
 		_uiProvider.SetDirty();
 	}
+
+	public Task ExecuteAsync()
+	{
+		Execute();
+		return Task.CompletedTask;
+	}
 }

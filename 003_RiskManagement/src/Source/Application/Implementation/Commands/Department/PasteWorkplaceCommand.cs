@@ -39,4 +39,10 @@ internal class PasteWorkplaceCommand : ICommand
 		_uiProvider.ShowWorkplace(newWorkplace);
 		_uiProvider.SetDirty();
 	}
+
+	public Task ExecuteAsync()
+	{
+		Execute();
+		return Task.CompletedTask;
+	}
 }

@@ -8,6 +8,8 @@ internal class AssignDangersBySampleCommand : ICommand
 	private readonly IRepositoryProvider _repositoryProvider;
 	private readonly IGlobalProfStandardProvider _globalProfStandardProvider;
 
+	public bool Available => true;
+
 	public AssignDangersBySampleCommand(IUiProvider uiProvider, IRepositoryProvider repositoryProvider, IGlobalProfStandardProvider globalProfStandardProvider)
 	{
 		_uiProvider = uiProvider;

@@ -9,6 +9,8 @@ internal class CreateProfStandardBySampleCommand : ICommand
 	private readonly IRepositoryProvider _repositoryProvider;
 	private readonly IInfrastructureProvider _infrastructureProvider;
 
+	public bool Available => true;
+
 	public CreateProfStandardBySampleCommand(IUiProvider uiProvider, IRepositoryProvider repositoryProvider, IInfrastructureProvider infrastructureProvider)
 	{
 		_uiProvider = uiProvider;

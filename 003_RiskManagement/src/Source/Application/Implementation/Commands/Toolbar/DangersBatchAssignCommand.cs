@@ -10,6 +10,8 @@ internal class DangersBatchAssignCommand : ICommand
 	private readonly IRepositoryProvider _repositoryProvider;
 	private readonly IInfrastructureProvider _infrastructureProvider;
 
+	public bool Available => true;
+
 	public DangersBatchAssignCommand(IUiProvider uiProvider, IRepositoryProvider repositoryProvider, IInfrastructureProvider infrastructureProvider)
 	{
 		_uiProvider = uiProvider;

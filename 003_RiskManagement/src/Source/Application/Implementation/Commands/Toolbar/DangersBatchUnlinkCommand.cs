@@ -10,6 +10,8 @@ internal class DangersBatchUnlinkCommand : ICommand
 	private readonly IRepositoryProvider _repositoryProvider;
 	private readonly IInfrastructureProvider _infrastructureProvider;
 
+	public bool Available => true;
+
 	public DangersBatchUnlinkCommand(IUiProvider uiProvider, IRepositoryProvider repositoryProvider, IInfrastructureProvider infrastructureProvider)
 	{
 		_uiProvider = uiProvider;

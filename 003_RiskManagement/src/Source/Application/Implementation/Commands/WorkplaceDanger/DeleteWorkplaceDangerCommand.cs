@@ -47,4 +47,10 @@ internal class DeleteWorkplaceDangerCommand : ICommand
 			_uiProvider.Error("Произошла непредвиденная ошибка");
 		}
 	}
+
+	public Task ExecuteAsync()
+	{
+		Execute();
+		return Task.CompletedTask;
+	}
 }

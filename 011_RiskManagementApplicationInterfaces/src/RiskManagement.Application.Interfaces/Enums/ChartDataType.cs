@@ -1,0 +1,8 @@
+namespace RiskManagement.Application.Interfaces.Enums;
+
+public enum ChartDataType
+{
+    TotalDangersCount,
+    DepartmentDangersCount,
+    OverallCompanyIndicators
+}

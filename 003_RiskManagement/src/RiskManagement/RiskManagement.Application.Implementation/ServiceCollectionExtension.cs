@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using RiskManagement.Application.Implementation.Reporting;
 using RiskManagement.Application.Implementation.Services;
 using RiskManagement.Application.Implementation.Services.CompanyStatistics;
 using RiskManagement.Application.Implementation.Services.DirectoryItemChangeHandlers;
@@ -18,7 +19,9 @@ namespace RiskManagement.Application.Implementation
                 .AddScoped<Estimator>()
                 .AddScoped<IReportDangerSorter, ReportDangerSorter>()
                 .AddScoped<ICompanyChartDataProviderFactory, CompanyChartDataProviderFactory>()
-                .AddTransient<IEquipmentIssueRateProvider, EquipmentIssueRateProvider>();
+                .AddTransient<IEquipmentIssueRateProvider, EquipmentIssueRateProvider>()
+                .AddScoped<IPreReportValidationService, PreReportValidationService>()
+                .AddScoped<IReportingManager, ReportingManager>();
         }
 
         internal static IServiceCollection AddDirectoryItemChangeHandlers(this IServiceCollection services)

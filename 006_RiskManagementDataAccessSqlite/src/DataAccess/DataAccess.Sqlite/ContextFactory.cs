@@ -58,7 +58,7 @@ namespace RiskManagement.DataAccess.Sqlite
             {
                 return false;
             }
-            var asm = AppDomain.CurrentDomain.GetAssemblies();
+            var asm = new[] { typeof(Context).Assembly }; // миграции лежат только здесь; типы чужих сборок на Mono загружаются не все
             var markerType = typeof(IDurableDatabaseUpdate);
             var migrationTypeNames = asm
                 .SelectMany(o => o.GetTypes().Where(p => p.IsClass && markerType.IsAssignableFrom(p)))

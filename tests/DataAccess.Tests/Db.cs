@@ -1,0 +1,71 @@
+using System.IO;
+using System.Diagnostics;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace DataAccess.Tests;
+
+/// <summary>
+/// Базы данных для тестов: пустая база открывается первый раз в отдельном процессе (<see cref="Program"/>),
+/// каждый тест получает временную копию уже обновленной базы.
+/// </summary>
+internal static class Db
+{
+    public const string FirstOpenConnectionString = "Data Source=risk.db";
+
+    /// <summary>Что сообщила фабрика контекстов при первом открытии (см. <see cref="Program"/>).</summary>
+    public static string[] FirstOpenOutput = Array.Empty<string>();
+
+    private static readonly Lazy<string> _template = new(CreateTemplate);
+
+    /// <summary>База, созданная первым открытием пустого файла.</summary>
+    public static string Template => _template.Value;
+
+    /// <summary>Новый временный файл с копией мигрированной базы.</summary>
+    public static IServiceProvider NewProvider(out string path)
+    {
+        path = Path.Combine(Path.GetTempPath(), $"dal-test-{Guid.NewGuid():N}.db");
+        File.Copy(Template, path);
+        return Build($"Data Source={path}");
+    }
+
+    public static IServiceProvider NewProvider() => NewProvider(out _);
+
+    public static List<(string Name, string Type, bool NotNull)> Columns(string path, string table)
+    {
+        using var connection = new SqliteConnection($"Data Source={path}");
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = $"pragma table_info(\"{table}\")";
+        using var reader = command.ExecuteReader();
+        var ret = new List<(string, string, bool)>();
+        while (reader.Read())
+        {
+            ret.Add((reader.GetString(1), reader.GetString(2), reader.GetInt64(3) != 0));
+        }
+
+        return ret;
+    }
+
+    // ServiceProvider реализует IAsyncDisposable из Microsoft.Bcl.AsyncInterfaces, который сборка не видит (CS0012)
+    private static IServiceProvider Build(string connectionString) =>
+        new DefaultServiceProviderFactory().CreateServiceProvider(new ServiceCollection().AddRiskManagementDal(connectionString));
+
+    private static string CreateTemplate()
+    {
+        var exe = typeof(Db).Assembly.Location;
+        var directory = Path.GetDirectoryName(exe)!;
+        var path = Path.Combine(directory, "risk.db");
+        File.Delete(path);
+        var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" \"{FirstOpenConnectionString}\"")
+        {
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            WorkingDirectory = directory
+        })!;
+        FirstOpenOutput = process.StandardOutput.ReadToEnd().Split('\n').Select(o => o.Trim())
+            .Where(o => o.StartsWith("durable:") || o == "completed").ToArray(); // Mono пишет в вывод и свои предупреждения
+        process.WaitForExit();
+        return path;
+    }
+}

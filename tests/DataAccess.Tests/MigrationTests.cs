@@ -1,0 +1,38 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using RiskManagement.DataAccess.Sqlite;
+using Xunit;
+
+namespace DataAccess.Tests;
+
+public class MigrationTests
+{
+    [Fact]
+    public void FirstOpenOfEmptyDatabaseAppliesAllMigrationsAndGivesSnapshotSchema()
+    {
+        var path = Db.Template;
+
+        Assert.Equal(new[] { "durable: ImportEquipmentData,ClearOldDangersAndBackupMapping,FixDangersInStoredJsons", "completed" },
+            Db.FirstOpenOutput);
+
+        var snapshotType = typeof(Context).Assembly.GetType("RiskManagement.DataAccess.Sqlite.Migrations.ContextModelSnapshot");
+        var snapshot = (ModelSnapshot)Activator.CreateInstance(snapshotType, true);
+        var expected = snapshot.Model.GetEntityTypes()
+            .SelectMany(t => t.GetDeclaredProperties().Select(p => (
+                Table: t.GetTableName(),
+                Column: p.GetColumnName(),
+                Type: p.GetColumnType(),
+                NotNull: !p.IsNullable && (t.BaseType == null || p.IsPrimaryKey()))))
+            .Distinct()
+            .OrderBy(o => o.Table).ThenBy(o => o.Column)
+            .ToArray();
+
+        var actual = expected.Select(o => o.Table).Distinct()
+            .SelectMany(table => Db.Columns(path, table).Select(c => (Table: table, Column: c.Name, c.Type, c.NotNull)))
+            .OrderBy(o => o.Table).ThenBy(o => o.Column)
+            .ToArray();
+
+        Assert.Equal(expected, actual);
+        Assert.Empty(Db.Columns(path, "__danger_mapping"));
+    }
+}

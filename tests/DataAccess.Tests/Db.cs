@@ -31,6 +31,15 @@ internal static class Db
 
     public static IServiceProvider NewProvider() => NewProvider(out _);
 
+    public static object Scalar(string path, string sql)
+    {
+        using var connection = new SqliteConnection($"Data Source={path}");
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = sql;
+        return command.ExecuteScalar();
+    }
+
     public static List<(string Name, string Type, bool NotNull)> Columns(string path, string table)
     {
         using var connection = new SqliteConnection($"Data Source={path}");

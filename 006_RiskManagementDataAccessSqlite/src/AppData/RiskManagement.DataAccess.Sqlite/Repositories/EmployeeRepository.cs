@@ -37,7 +37,8 @@ internal class EmployeeRepository: IEntityRepository<Employee>
         }
         else
         {
-            context.Employees.Add(entity);
+            // Attach: новый сотрудник добавляется, а уже сохраненная компания, на которую он ссылается, не вставляется заново
+            context.Employees.Attach(entity);
         }
 
         await context.SaveChangesAsync();

@@ -13,7 +13,8 @@ namespace RiskManagement.DataAccess.Sqlite.Repositories.Extensions {
 						.ThenInclude(o => o.Members)
 							.ThenInclude(o => o.Employee)
 					.Include(o => o.Commissions)
-						.ThenInclude(o => o.Chairman);
+						.ThenInclude(o => o.Chairman)
+					.Include(o => o.Employees);
 		}
 	}
 }

@@ -58,10 +58,10 @@ namespace RiskManagement.DataAccess.Sqlite
             {
                 return false;
             }
-            var asm = AppDomain.CurrentDomain.GetAssemblies();
+            var asm = new[] { typeof(Context).Assembly }; // миграции лежат только здесь; типы чужих сборок на Mono загружаются не все
             var markerType = typeof(IDurableDatabaseUpdate);
             var migrationTypeNames = asm
-                .SelectMany(o => o.GetTypes().Where(p => p.IsClass && p.IsAssignableTo(markerType)))
+                .SelectMany(o => o.GetTypes().Where(p => p.IsClass && markerType.IsAssignableFrom(p)))
               
                 .Select(o => o.Name);
             var selection = migrations.Where(o => migrationTypeNames.Contains(o)).ToArray() ;

@@ -1,5 +1,7 @@
+using System.Diagnostics;
 using Microsoft.Extensions.DependencyInjection;
 using RiskManagement.Application.Implementation;
+using RiskManagement.DataAccess.Interfaces;
 using RiskManagement.Entities.Company;
 using RiskManagement.Entities.Company.Wrappers;
 
@@ -7,7 +9,38 @@ namespace Application.Tests;
 
 internal static class Fixtures
 {
-    public static IServiceProvider Services() => new ServiceCollection().AddRiskManagement().BuildServiceProvider();
+    // ServiceProvider реализует IAsyncDisposable из Microsoft.Bcl.AsyncInterfaces, который сборка не видит (CS0012)
+    public static IServiceProvider Services(string? connectionString = null)
+    {
+        var services = new ServiceCollection().AddRiskManagement();
+        if (connectionString != null)
+        {
+            services.AddRiskManagementDal(connectionString);
+        }
+
+        return new DefaultServiceProviderFactory().CreateServiceProvider(services);
+    }
+
+    private static readonly Lazy<string> _template = new(CreateTemplate);
+
+    /// <summary> Временная копия базы, созданной первым открытием (как в DataAccess.Tests). </summary>
+    public static IServiceProvider ServicesWithDatabase()
+    {
+        var path = Path.Combine(Path.GetTempPath(), $"app-test-{Guid.NewGuid():N}.db");
+        File.Copy(_template.Value, path);
+        return Services($"Data Source={path}");
+    }
+
+    // FixDangersInStoredJsons читает appsettings.json рядом с входной сборкой, а под dotnet test ее нет:
+    // первое открытие идет в отдельном процессе (Program), его appsettings.json указывает на ту же базу.
+    private static string CreateTemplate()
+    {
+        var exe = typeof(Fixtures).Assembly.Location;
+        var directory = Path.GetDirectoryName(exe)!;
+        File.Delete(Path.Combine(directory, "risk.db"));
+        Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" \"Data Source=risk.db\"") { UseShellExecute = false, WorkingDirectory = directory })!.WaitForExit();
+        return Path.Combine(directory, "risk.db");
+    }
 
     public static DangerWrapper Danger(ulong id, double? consequence, double? exposure, double? frequency, params MeasureWrapper[] measures)
     {
@@ -26,4 +59,15 @@ internal static class Fixtures
 
     public static Company Company(params Department[] departments) =>
         new() { Id = 1, Name = "Организация", Departments = departments.ToList() };
+}
+
+/// <summary> Первое открытие базы: здесь входная сборка — этот exe. </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        new DefaultServiceProviderFactory().CreateServiceProvider(new ServiceCollection().AddRiskManagementDal(args[0]))
+            .GetRequiredService<IAppDbContextFactory>().Create().Dispose();
+        return 0;
+    }
 }

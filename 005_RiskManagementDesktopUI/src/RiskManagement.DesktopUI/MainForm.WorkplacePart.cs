@@ -233,6 +233,21 @@ namespace RiskManagement.DesktopUI
             RefreshMassCheckBox(workplaceDangers, checkWorkplaceDangers);
         }
 
+        /// <summary> Опасности рабочего места вместе с действующими опасностями его профстандарта, без повторов. </summary>
+        private IReadOnlyCollection<DangerWrapper> MergeDangersForWorkplace(Workplace workplace)
+        {
+            var profStandardDangers = workplace.ProfStandardCode == null
+                ? Array.Empty<DangerWrapper>()
+                : (_profStandardRepository.Get(workplace.ProfStandardCode.Value)?.Dangers ?? Array.Empty<Danger>())
+                    .Where(static o => !o.IsArchived)
+                    .Select(o => _mapper.Map<DangerWrapper>(o));
+
+            return workplace.Dangers.Concat(profStandardDangers)
+                .GroupBy(static o => o.Id)
+                .Select(static o => o.First())
+                .ToArray();
+        }
+
         private void FillWorkplaceByProfstandard(ProfStandardCode? selectedProfStandardCode)
         {
             if (selectedProfStandardCode == null || _workplace == null)

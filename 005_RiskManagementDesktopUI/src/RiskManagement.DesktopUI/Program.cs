@@ -1,6 +1,5 @@
 using System.IO;
 using System.Reflection;
-using Awesome.Net.WritableOptions;
 using MelviZo.Infrastructure.ReportGenerationService.Impl;
 using MelviZo.Infrastructure.ReportGenerationService.Interfaces;
 using Microsoft.Data.Sqlite;
@@ -42,7 +41,7 @@ public static class Program
     {
         return new ConfigurationBuilder()
             .SetBasePath(folder)
-            .AddJsonFile(SETTINGS_FILE, optional: false, reloadOnChange: true)
+            .AddJsonFile(SETTINGS_FILE, optional: false, reloadOnChange: false)
             .Build();
     }
 
@@ -66,7 +65,8 @@ public static class Program
             }
         }
 
-        services.ConfigureWritableOptions<SessionOptions>(configuration.GetSection(nameof(SessionOptions)), SETTINGS_FILE);
+        services.AddSingleton(configuration)
+            .ConfigureWritable<SessionOptions>(configuration.GetSection(nameof(SessionOptions)), SETTINGS_FILE);
 
         return services.AddSingleton<GlobalKeyboardHook>()
             .AddTransient<MainForm>();

@@ -1,5 +1,6 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using DocumentFormat.OpenXml.Wordprocessing;
 using MelviZo.Infrastructure.ReportGenerationService.Impl;
 using MelviZo.Infrastructure.ReportGenerationService.Interfaces;
@@ -99,6 +100,7 @@ public class ReportModuleTests
     private static T Read<T>(string path, Func<Body, T> read)
     {
         using var document = WordprocessingDocument.Open(path, false);
+        Assert.Empty(new OpenXmlValidator().Validate(document).Select(o => o.Description));
         var body = document.MainDocumentPart.Document.Body;
         Assert.DoesNotContain("[", Text(body));
         Assert.Empty(body.Descendants<BookmarkStart>());

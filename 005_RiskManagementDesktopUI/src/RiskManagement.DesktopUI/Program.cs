@@ -1,16 +1,16 @@
 using System.IO;
-using System.Reflection;
 using MelviZo.Infrastructure.ReportGenerationService.Impl;
 using MelviZo.Infrastructure.ReportGenerationService.Interfaces;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using Modules.Interfaces;
 using RiskManagement.Application.Implementation;
 using RiskManagement.Application.Interfaces.Options;
 using RiskManagement.DataAccess.Interfaces;
 using RiskManagement.DesktopUI.Hooks;
+using RiskManagement.Reporting.Interfaces;
+using RiskManagement.Reporting.Interfaces.Services;
 
 namespace RiskManagement.DesktopUI;
 
@@ -54,16 +54,12 @@ public static class Program
         services.AddLogging(builder => builder.AddConfiguration(configuration.GetSection("Logging")).AddConsole())
             .AddRiskManagementDal(connectionString)
             .AddRiskManagement()
-            .AddSingleton<IReportGenerationService>(sp => new ReportGenerationService(sp.GetRequiredService<ILoggerFactory>(), libreOfficeHome));
-
-        foreach (var file in Directory.GetFiles(AppFolder, "Module.*.dll"))
-        {
-            foreach (var type in Assembly.LoadFrom(file).GetTypes()
-                         .Where(o => o.IsClass && !o.IsAbstract && typeof(IModuleServiceRegistrator).IsAssignableFrom(o)))
-            {
-                ((IModuleServiceRegistrator)Activator.CreateInstance(type)).Register(services);
-            }
-        }
+            .AddSingleton<IReportGenerationService>(sp => new ReportGenerationService(sp.GetRequiredService<ILoggerFactory>(), libreOfficeHome))
+            .AddSingleton<IOutputValueFormatter, OutputValueFormatter>()
+            .AddSingleton<IRiskLevelResolver, RiskLevelResolver>()
+            .AddSingleton<IReportElementsHelper, ReportElementsHelper>()
+            .AddSingleton<IReportCardRecordHelper, ReportCardRecordHelper>()
+            .AddModules();
 
         services.AddSingleton(configuration)
             .ConfigureWritable<SessionOptions>(configuration.GetSection(nameof(SessionOptions)), SETTINGS_FILE);

@@ -68,7 +68,7 @@ namespace RiskManagement.DesktopUI
 
                             var c = (ProfStandardCode)item;
 
-                            if (_directoryChangeService.HasLinkedWorkplaces(_danger, c))
+                            if (changeType == DirectoryItemChangeType.Delete && _directoryChangeService.HasLinkedWorkplaces(_danger, c))
                             {
                                 if (MessageBoxHelper.Ask("Удалить также связь с опасностью для рабочих мест организаций, которые связаны с данным профстандартом?"))
                                 {

@@ -4,7 +4,8 @@ public static class CollectionUtils
 {
     public static void AddRange<T>(this IList<T> list, IEnumerable<T> items)
     {
-        foreach (var item in items)
+        // items может быть выборкой из самого list: сначала материализуем
+        foreach (var item in items.ToArray())
         {
             list.Add(item);
         }

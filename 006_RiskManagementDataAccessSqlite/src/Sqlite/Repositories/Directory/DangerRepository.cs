@@ -198,9 +198,10 @@ internal class DangerRepository : ISearchableRepository<Danger>
 
         foreach(var item in modifiedDanger.DangerFactors.ToArray())
         {
+            // Attach: новый фактор добавляется, а его уже сохраненные источники не вставляются повторно
             var stored = item.Id > 0
                 ? await context.DangerFactors.FindAsync(item.Id)
-                : (await context.AddAsync(item)).Entity;
+                : context.Attach(item).Entity;
 
             stored!.Value = item.Value;
             // Обновление списка из существующих

@@ -73,7 +73,7 @@ internal static class Db
             WorkingDirectory = directory
         })!;
         FirstOpenOutput = process.StandardOutput.ReadToEnd().Split('\n').Select(o => o.Trim())
-            .Where(o => o.StartsWith("durable:") || o == "completed").ToArray(); // Mono пишет в вывод и свои предупреждения
+            .Where(o => o.StartsWith("factory ") || o.StartsWith("heater ")).ToArray(); // Mono пишет в вывод и свои предупреждения
         process.WaitForExit();
         return path;
     }

@@ -12,8 +12,8 @@ public class MigrationTests
     {
         var path = Db.Template;
 
-        Assert.Equal(new[] { "durable: ImportEquipmentData,ClearOldDangersAndBackupMapping,FixDangersInStoredJsons", "completed" },
-            Db.FirstOpenOutput);
+        Assert.Equal(new[] { "factory durable: ImportEquipmentData,ClearOldDangersAndBackupMapping,FixDangersInStoredJsons", "factory completed" },
+            Db.FirstOpenOutput.Where(o => o.StartsWith("factory ")));
 
         var snapshotType = typeof(Context).Assembly.GetType("RiskManagement.DataAccess.Sqlite.Migrations.ContextModelSnapshot");
         var snapshot = (ModelSnapshot)Activator.CreateInstance(snapshotType, true);
@@ -34,5 +34,7 @@ public class MigrationTests
 
         Assert.Equal(expected, actual);
         Assert.Empty(Db.Columns(path, "__danger_mapping"));
+        Assert.Equal("use_dermatological_protective_equipment,use_protective_equipment",
+            Db.Scalar(path, "select group_concat(Alias) from (select Alias from Directories where Discriminator = 'Measure' order by Alias)"));
     }
 }

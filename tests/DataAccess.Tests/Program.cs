@@ -12,12 +12,15 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        var factory = new DefaultServiceProviderFactory()
-            .CreateServiceProvider(new ServiceCollection().AddRiskManagementDal(args[0]))
-            .GetRequiredService<IAppDbContextFactory>();
-        factory.DurableMigrationsDiscovered += (_, names) => Console.WriteLine("durable: " + string.Join(",", names));
-        factory.MigrationCompleted += (_, _) => Console.WriteLine("completed");
-        factory.Create().Dispose();
+        var provider = new DefaultServiceProviderFactory()
+            .CreateServiceProvider(new ServiceCollection().AddRiskManagementDal(args[0]));
+        var factory = provider.GetRequiredService<IAppDbContextFactory>();
+        var heater = provider.GetRequiredService<IDalCacheHeater>();
+        factory.DurableMigrationsDiscovered += (_, names) => Console.WriteLine("factory durable: " + string.Join(",", names));
+        factory.MigrationCompleted += (_, _) => Console.WriteLine("factory completed");
+        heater.DurableMigrationsDiscovered += (_, names) => Console.WriteLine("heater durable: " + string.Join(",", names));
+        heater.MigrationCompleted += (_, _) => Console.WriteLine("heater completed");
+        heater.WarmUp(); // как при запуске программы: первое обращение к базе идет через прогрев кэша
         return 0;
     }
 }

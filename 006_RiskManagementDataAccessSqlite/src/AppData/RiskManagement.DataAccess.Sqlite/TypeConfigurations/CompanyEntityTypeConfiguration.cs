@@ -10,6 +10,7 @@ public class CompanyEntityTypeConfiguration: IEntityTypeConfiguration<Company>
 {
     public void Configure(EntityTypeBuilder<Company> builder)
     {
-        builder.Property(e => e.RiskEstimate).HasConversion(o => JsonSerializer.Serialize(o, typeof(CompanyRiskEstimate), (JsonSerializerOptions?)null), v => JsonSerializer.Deserialize<CompanyRiskEstimate>(v, (JsonSerializerOptions?)null));
+        // оценки у новой организации еще нет: столбец допускает NULL (см. ContextModelSnapshot)
+        builder.Property(e => e.RiskEstimate).IsRequired(false).HasConversion(o => JsonSerializer.Serialize(o, typeof(CompanyRiskEstimate), (JsonSerializerOptions?)null), v => JsonSerializer.Deserialize<CompanyRiskEstimate>(v, (JsonSerializerOptions?)null));
     }
 }

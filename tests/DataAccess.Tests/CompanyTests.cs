@@ -48,7 +48,7 @@ public class CompanyTests
                 new Workplace { Name = "Слесарь", Code = "02" }
             }
         });
-        company.Departments.Add(new Department { Name = "Склад", Workplaces = { new Workplace { Name = "Кладовщик", Code = "03" } } });
+        company.Departments.Add(new Department { Name = "Склад", Workplaces = { new Workplace { Name = "Кладовщик" } } }); // код еще не заполнен, как у нового рабочего места
         company.Commissions.Add(new Commission
         {
             Name = "Комиссия",

@@ -70,11 +70,16 @@ internal static class Db
         {
             UseShellExecute = false,
             RedirectStandardOutput = true,
+            RedirectStandardError = true,
             WorkingDirectory = directory
         })!;
-        FirstOpenOutput = process.StandardOutput.ReadToEnd().Split('\n').Select(o => o.Trim())
-            .Where(o => o.StartsWith("factory ") || o.StartsWith("heater ")).ToArray(); // Mono пишет в вывод и свои предупреждения
+        var output = process.StandardOutput.ReadToEnd();
+        var error = process.StandardError.ReadToEnd();
         process.WaitForExit();
+        FirstOpenOutput = output.Split('\n').Select(o => o.Trim())
+            .Where(o => o.StartsWith("factory ") || o.StartsWith("heater ")) // Mono пишет в вывод и свои предупреждения
+            .Concat(process.ExitCode == 0 ? Array.Empty<string>() : new[] { error })
+            .ToArray();
         return path;
     }
 }

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 using RiskManagement.DataAccess.Sqlite;
 using Xunit;
 
@@ -14,6 +15,9 @@ public class MigrationTests
 
         Assert.Equal(new[] { "factory durable: ImportEquipmentData,ClearOldDangersAndBackupMapping,FixDangersInStoredJsons", "factory completed" },
             Db.FirstOpenOutput.Where(o => o.StartsWith("factory ")));
+
+        var migrations = typeof(Context).Assembly.GetTypes().Count(o => o.IsDefined(typeof(MigrationAttribute), false));
+        Assert.Equal((long)migrations, Db.Scalar(path, "select count(*) from __EFMigrationsHistory"));
 
         var snapshotType = typeof(Context).Assembly.GetType("RiskManagement.DataAccess.Sqlite.Migrations.ContextModelSnapshot");
         var snapshot = (ModelSnapshot)Activator.CreateInstance(snapshotType, true);

@@ -39,19 +39,19 @@ public class ControlsTests
         form.Controls.Add(box);
 
         Task.Run(() => items.AddRange(new[] { "01.001: Электромонтер", "02.002: Монтажник", "03.003: Электросварщик" })).Wait();
-        box.Text = "элек";
+        Find<TextBox>(box, "textBox").Text = "элек";
         UiThread.Pump();
         var list = Find<ListBox>(form, "suggestions");
-        Assert.False(list.Visible);
-
-        Find<TextBox>(box, "input").Text = "элек";
-        UiThread.Pump();
         Assert.True(list.Visible);
         Assert.Equal(new[] { "01.001: Электромонтер", "03.003: Электросварщик" }, list.Items.Cast<string>());
 
         box.SelectItem((string)list.Items[1]);
         Assert.Equal("03.003: Электросварщик", selected);
         Assert.Equal(string.Empty, box.Text);
+        Assert.False(list.Visible);
+
+        box.Text = "элек";
+        UiThread.Pump();
         Assert.False(list.Visible);
     });
 
@@ -69,9 +69,9 @@ public class ControlsTests
             new AutoCompleteStringCollection(), () => danger, (item, type) => changes.Add((item, type)), mapper);
         handler.RefreshInputItems();
 
-        Find<TextBox>(group, "input").Text = "Нет в справочнике";
+        Find<TextBox>(group, "textBox").Text = "Нет в справочнике";
         Find<Button>(group, "addButton").PerformClick();
-        Find<TextBox>(group, "input").Text = "Травма";
+        Find<TextBox>(group, "textBox").Text = "Травма";
         Find<Button>(group, "addButton").PerformClick();
 
         var wrapper = Assert.Single(danger.Consequences);
@@ -102,7 +102,7 @@ public class ControlsTests
             repository, group, new AutoCompleteStringCollection(), () => danger,
             (item, type) => changes.Add((item, type)));
 
-        Find<TextBox>(group, "input").Text = code.ToString();
+        Find<TextBox>(group, "textBox").Text = code.ToString();
         Find<Button>(group, "addButton").PerformClick();
         Assert.True(handler.CanHandle<ProfStandardCode>());
         Assert.True(handler.AddItemIfNone(global));

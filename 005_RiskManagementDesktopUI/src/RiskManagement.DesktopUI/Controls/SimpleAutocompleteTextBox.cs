@@ -25,7 +25,7 @@ public class SimpleAutocompleteTextBox : UserControl
 
     public SimpleAutocompleteTextBox()
     {
-        _input = new TextBox { Name = "input", Dock = DockStyle.Fill };
+        _input = new TextBox { Name = "textBox", Dock = DockStyle.Fill };
         _placeholder = new Label
         {
             Name = "placeholder",

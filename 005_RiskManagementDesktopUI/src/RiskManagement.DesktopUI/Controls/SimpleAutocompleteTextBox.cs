@@ -307,7 +307,10 @@ public class SimpleAutocompleteTextBox : UserControl
         if (location.Y + height > form.ClientSize.Height && top.Y - height >= 0)
             location.Y = top.Y - height;
 
-        _suggestions.Bounds = new Rectangle(location, new Size(Math.Max(Width, 200), height));
+        var width = Math.Max(Width, 200);
+        location.X = Math.Max(0, Math.Min(location.X, form.ClientSize.Width - width));
+
+        _suggestions.Bounds = new Rectangle(location, new Size(width, height));
         _suggestions.Visible = true;
         _suggestions.BringToFront();
     }

@@ -35,7 +35,7 @@ public class CreateProfStandardBySample : Form
     {
         sampleProfStandard.OnItemSelected += (_, args) =>
         {
-            var code = ProfStandardCode.FromString(args)?.Item1;
+            var code = ProfStandardCode.FromString(args)?.value;
             _sample = string.IsNullOrWhiteSpace(code) ? null : _profStandardRepository.Get(code);
 
             dangers.Items.Clear();

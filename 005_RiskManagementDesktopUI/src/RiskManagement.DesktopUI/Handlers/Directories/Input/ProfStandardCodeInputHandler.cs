@@ -54,7 +54,7 @@ internal class ProfStandardCodeInputHandler : ADirectoryInputHandler<Danger, Pro
     /// </summary>
     protected override void Input_OnAdd(object sender, string e)
     {
-        var code = ProfStandardCode.FromString(e)?.Item1;
+        var code = ProfStandardCode.FromString(e)?.value;
         var directoryItem = _directoryRepository.Get(string.IsNullOrWhiteSpace(code) ? e : code);
         if (directoryItem is null)
             return;

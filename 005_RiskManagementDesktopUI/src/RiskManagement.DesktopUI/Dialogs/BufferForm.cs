@@ -171,7 +171,7 @@ public class BufferForm : Form
         Name = "BufferForm";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Буфер обмена";
         ResumeLayout(false);
         PerformLayout();

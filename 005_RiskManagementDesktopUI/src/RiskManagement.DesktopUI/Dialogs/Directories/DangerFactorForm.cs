@@ -155,7 +155,7 @@ public class DangerFactorForm : Form
         Name = "DangerFactorForm";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Фактор опасности";
         sourcesGroupBox.ResumeLayout(false);
         ResumeLayout(false);

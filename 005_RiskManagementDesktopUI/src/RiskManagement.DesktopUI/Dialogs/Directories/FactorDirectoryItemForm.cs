@@ -171,7 +171,7 @@ public class FactorDirectoryItemForm : Form
         Name = "FactorDirectoryItemForm";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Элемент справочника";
         ((ISupportInitialize)factorInput).EndInit();
         ResumeLayout(false);

@@ -174,7 +174,7 @@ public class MeasureForm : Form
         Name = "MeasureForm";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Мероприятие";
         ResumeLayout(false);
         PerformLayout();

@@ -120,7 +120,7 @@ public class SimpleDirectoryItemForm : Form
         Name = "SimpleDirectoryItemForm";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Элемент справочника";
         ResumeLayout(false);
         PerformLayout();

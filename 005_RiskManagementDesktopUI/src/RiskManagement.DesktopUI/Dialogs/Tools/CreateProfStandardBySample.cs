@@ -263,7 +263,7 @@ public class CreateProfStandardBySample : Form
         Name = "CreateProfStandardBySample";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Создание профстандарта по образцу";
         dangersGroupBox.ResumeLayout(false);
         dangersGroupBox.PerformLayout();

@@ -319,7 +319,7 @@ public class DangersBatchAssignForm : Form
         Name = "DangersBatchAssignForm";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Пакетное связывание опасностей с профстандартами";
         tableLayoutPanel.ResumeLayout(false);
         groupBox1.ResumeLayout(false);

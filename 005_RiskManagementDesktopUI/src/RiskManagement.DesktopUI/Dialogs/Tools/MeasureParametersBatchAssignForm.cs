@@ -292,7 +292,7 @@ public class MeasureParametersBatchAssignForm : Form
         Name = "MeasureParametersBatchAssignForm";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Параметры мероприятий";
         groupBox1.ResumeLayout(false);
         ResumeLayout(false);

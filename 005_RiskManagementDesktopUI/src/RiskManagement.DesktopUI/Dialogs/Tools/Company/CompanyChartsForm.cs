@@ -207,7 +207,7 @@ public class CompanyChartsForm : Form
         Name = "CompanyChartsForm";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Статистика";
         charts.ResumeLayout(false);
         ResumeLayout(false);

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 using RiskManagement.DataAccess.Sqlite;
 using Xunit;
 
@@ -12,8 +13,11 @@ public class MigrationTests
     {
         var path = Db.Template;
 
-        Assert.Equal(new[] { "durable: ImportEquipmentData,ClearOldDangersAndBackupMapping,FixDangersInStoredJsons", "completed" },
-            Db.FirstOpenOutput);
+        Assert.Equal(new[] { "factory durable: ImportEquipmentData,ClearOldDangersAndBackupMapping,FixDangersInStoredJsons", "factory completed" },
+            Db.FirstOpenOutput.Where(o => o.StartsWith("factory ")));
+
+        var migrations = typeof(Context).Assembly.GetTypes().Count(o => o.IsDefined(typeof(MigrationAttribute), false));
+        Assert.Equal((long)migrations, Db.Scalar(path, "select count(*) from __EFMigrationsHistory"));
 
         var snapshotType = typeof(Context).Assembly.GetType("RiskManagement.DataAccess.Sqlite.Migrations.ContextModelSnapshot");
         var snapshot = (ModelSnapshot)Activator.CreateInstance(snapshotType, true);
@@ -34,5 +38,7 @@ public class MigrationTests
 
         Assert.Equal(expected, actual);
         Assert.Empty(Db.Columns(path, "__danger_mapping"));
+        Assert.Equal("use_dermatological_protective_equipment,use_protective_equipment",
+            Db.Scalar(path, "select group_concat(Alias) from (select Alias from Directories where Discriminator = 'Measure' order by Alias)"));
     }
 }

@@ -35,7 +35,7 @@ public class CreateProfStandardBySample : Form
     {
         sampleProfStandard.OnItemSelected += (_, args) =>
         {
-            var code = ProfStandardCode.FromString(args)?.Item1;
+            var code = ProfStandardCode.FromString(args)?.value;
             _sample = string.IsNullOrWhiteSpace(code) ? null : _profStandardRepository.Get(code);
 
             dangers.Items.Clear();
@@ -263,7 +263,7 @@ public class CreateProfStandardBySample : Form
         Name = "CreateProfStandardBySample";
         ShowIcon = false;
         ShowInTaskbar = false;
-        StartPosition = FormStartPosition.CenterParent;
+        StartPosition = FormStartPosition.CenterScreen;
         Text = "Создание профстандарта по образцу";
         dangersGroupBox.ResumeLayout(false);
         dangersGroupBox.PerformLayout();

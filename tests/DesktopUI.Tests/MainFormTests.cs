@@ -4,7 +4,6 @@ using RiskManagement.DataAccess.Interfaces.Repositories;
 using RiskManagement.DesktopUI;
 using RiskManagement.DesktopUI.Hooks;
 using RiskManagement.Entities.Company;
-using RiskManagement.Entities.Company.Estimate;
 using RiskManagement.Entities.Directory;
 using Xunit;
 
@@ -70,7 +69,7 @@ public class MainFormTests
     public void Start_ShowsStoredCompanyAndDangers_CtrlCThroughTheHookCopiesTheSelectedNode() => OnUiThread(() =>
     {
         var provider = StartServices();
-        var company = new Company { Name = "ООО Ромашка", ShortName = "РМШ", RiskEstimate = new CompanyRiskEstimate() };
+        var company = new Company { Name = "ООО Ромашка", ShortName = "РМШ" };
         company.Departments.Add(new Department { Name = "Цех 1", Workplaces = { new Workplace { Name = "Токарь", Code = "01", EmployeeCount = 3 } } });
         Task.Run(() => provider.GetRequiredService<ISearchableRepository<Company>>().SaveAsync(company)).Wait();
         Task.Run(() => provider.GetRequiredService<ISearchableRepository<Danger>>().SaveAsync(new Danger { Name = "Шум", Category = "Физические" })).Wait();

@@ -5,6 +5,7 @@ using RiskManagement.DesktopUI;
 using RiskManagement.DesktopUI.Hooks;
 using RiskManagement.Entities.Company;
 using RiskManagement.Entities.Directory;
+using DesktopUIControls.Tests;
 using Xunit;
 
 namespace DesktopUI.Tests;
@@ -13,15 +14,24 @@ public class MainFormTests
 {
     private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
 
-    /// <summary> Службы, как их собирает Main: appsettings.json программы рядом с exe, база risk.db там же. </summary>
-    private static IServiceProvider StartServices()
+    private static readonly Lazy<string> Template = new(() =>
     {
         foreach (var file in System.IO.Directory.GetFiles(Bin, "risk.db*"))
             File.Delete(file);
         Process.Start(new ProcessStartInfo("mono", $"\"{typeof(FirstOpen).Assembly.Location}\"") { UseShellExecute = false, WorkingDirectory = Bin })!.WaitForExit();
+        return Path.Combine(Bin, "risk.db");
+    });
+
+    /// <summary> Службы, как их собирает Main (appsettings.json программы рядом с exe), над копией мигрированной базы. </summary>
+    private static IServiceProvider StartServices()
+    {
+        var database = Path.Combine(Path.GetTempPath(), $"ui-test-{Guid.NewGuid():N}.db");
+        File.Copy(Template.Value, database);
+        var configuration = Program.LoadConfiguration(Bin);
+        configuration["ConnectionStrings:Default"] = $"Data Source={database}";
 
         var services = new ServiceCollection();
-        Program.ConfigureServices(services, Program.LoadConfiguration(Bin));
+        Program.ConfigureServices(services, configuration);
         return new DefaultServiceProviderFactory().CreateServiceProvider(services).CreateScope().ServiceProvider;
     }
 
@@ -48,37 +58,27 @@ public class MainFormTests
         }
     }
 
-    // как в Main: окно живет в STA-потоке с контекстом синхронизации WinForms (у потока теста свой контекст xunit)
-    private static void OnUiThread(Action test)
+    /// <summary> Главное окно, собранное как в Main, над базой с организацией и опасностью; возвращается после загрузки. </summary>
+    private static MainForm ShowMainForm(out IServiceProvider provider)
     {
-        Exception error = null;
-        var thread = new Thread(() =>
-        {
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            try { test(); }
-            catch (Exception e) { error = e; }
-        });
-        thread.SetApartmentState(ApartmentState.STA);
-        thread.Start();
-        thread.Join();
-        if (error != null)
-            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+        provider = StartServices();
+        var company = new Company { Name = "ООО Ромашка", ShortName = "РМШ" };
+        company.Departments.Add(new Department { Name = "Цех 1", Workplaces = { new Workplace { Name = "Токарь", Code = "01", EmployeeCount = 3 } } });
+        var services = provider;
+        Task.Run(() => services.GetRequiredService<ISearchableRepository<Company>>().SaveAsync(company)).Wait();
+        Task.Run(() => services.GetRequiredService<ISearchableRepository<Danger>>().SaveAsync(new Danger { Name = "Шум", Category = "Физические" })).Wait();
+
+        var form = Program.CreateMainForm(provider);
+        form.Show();
+        PumpUntil(() => Find<TreeView>(form, "companyTree").Nodes.Count > 0 && Find<TabControl>(form, "tab").Enabled);
+        return form;
     }
 
     [Fact]
-    public void Start_ShowsStoredCompanyAndDangers_CtrlCThroughTheHookCopiesTheSelectedNode() => OnUiThread(() =>
+    public void Start_ShowsStoredCompanyAndDangers_CtrlCThroughTheHookCopiesTheSelectedNode() => UiThread.Run(_ =>
     {
-        var provider = StartServices();
-        var company = new Company { Name = "ООО Ромашка", ShortName = "РМШ" };
-        company.Departments.Add(new Department { Name = "Цех 1", Workplaces = { new Workplace { Name = "Токарь", Code = "01", EmployeeCount = 3 } } });
-        Task.Run(() => provider.GetRequiredService<ISearchableRepository<Company>>().SaveAsync(company)).Wait();
-        Task.Run(() => provider.GetRequiredService<ISearchableRepository<Danger>>().SaveAsync(new Danger { Name = "Шум", Category = "Физические" })).Wait();
-
-        using var form = Program.CreateMainForm(provider);
-        form.Show();
+        using var form = ShowMainForm(out var provider);
         var tree = Find<TreeView>(form, "companyTree");
-        var tab = Find<TabControl>(form, "tab");
-        PumpUntil(() => tree.Nodes.Count > 0 && tab.Enabled);
 
         Assert.Equal(Environment.UserName, ((StatusStrip)form.Controls.Find("statusStrip", true).Single()).Items["statusLabelUser"].Text);
         Assert.Equal("Шум: Физические", Find<ListBox>(form, "dangerList").Items.Cast<Danger>().Single().ToString());
@@ -86,7 +86,7 @@ public class MainFormTests
         Assert.Equal(("Цех 1", "Токарь"), (departmentNode.Text, departmentNode.Nodes[0].Text));
 
         var hook = provider.GetRequiredService<GlobalKeyboardHook>();
-        tab.SelectedIndex = 1;
+        Find<TabControl>(form, "tab").SelectedIndex = 1;
         tree.SelectedNode = departmentNode;
         PressCtrl(hook, 'C');
         Assert.True(form.CopyPasteBuffer.HasItem<Department>());
@@ -96,5 +96,41 @@ public class MainFormTests
         Assert.True(form.CopyPasteBuffer.HasItem<Workplace>());
         Assert.Equal("Токарь", form.CopyPasteBuffer.Peek<Workplace>().Name);
         Assert.True(Find<Panel>(form, "workplacePanel").Visible);
+    });
+
+    [Fact]
+    public void Save_NewCompany_IsStoredAndSelected_WithMessage_DirtyAndBusyOff() => UiThread.Run(_ =>
+    {
+        using var form = ShowMainForm(out var provider);
+        var tree = Find<TreeView>(form, "companyTree");
+        var tab = Find<TabControl>(form, "tab");
+        var save = Find<Button>(form, "save");
+        tab.SelectedIndex = 1;
+        Find<TextBox>(form, "companySearch").Text = "ООО Лютик";
+        Find<Button>(form, "createCompany").PerformClick();
+        var shortName = Find<TextBox>(form, "companyShortName");
+        shortName.Text = "ЛТК";
+        shortName.DataBindings[0].WriteValue(); // как при уходе фокуса из поля
+        Assert.True(save.Enabled);
+
+        var messages = 0;
+        var closer = new System.Windows.Forms.Timer { Interval = 100 };
+        closer.Tick += (_, _) =>
+        {
+            foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(o => o.Modal).ToArray())
+            {
+                messages++;
+                box.Close();
+            }
+        };
+        closer.Start();
+        save.PerformClick();
+        PumpUntil(() => messages > 0 && !save.Enabled && tab.Enabled);
+        closer.Stop();
+
+        Assert.Equal(1, messages);
+        Assert.Equal("ЛТК", provider.GetRequiredService<ISearchableRepository<Company>>().GetAll().Single(o => o.Name == "ООО Лютик").ShortName);
+        Assert.Equal(("ООО Лютик", 2), (tree.SelectedNode.Text, tree.Nodes.Count));
+        Assert.Equal(@"АРМ ""Безопасность""", form.Text);
     });
 }

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using Microsoft.Extensions.DependencyInjection;
 using RiskManagement.DataAccess.Interfaces.Repositories;
 using RiskManagement.DesktopUI;
+using RiskManagement.DesktopUI.Controls;
 using RiskManagement.DesktopUI.Hooks;
 using RiskManagement.Entities.Company;
 using RiskManagement.Entities.Directory;
@@ -75,7 +76,7 @@ public class MainFormTests
     }
 
     [Fact]
-    public void Start_ShowsStoredCompanyAndDangers_CtrlCThroughTheHookCopiesTheSelectedNode() => UiThread.Run(_ =>
+    public void Start_ShowsStoredData_CtrlCThroughTheHookCopiesNodes_WorkplaceTakesASelectedDanger() => UiThread.Run(_ =>
     {
         using var form = ShowMainForm(out var provider);
         var tree = Find<TreeView>(form, "companyTree");
@@ -96,6 +97,11 @@ public class MainFormTests
         Assert.True(form.CopyPasteBuffer.HasItem<Workplace>());
         Assert.Equal("Токарь", form.CopyPasteBuffer.Peek<Workplace>().Name);
         Assert.True(Find<Panel>(form, "workplacePanel").Visible);
+
+        Find<SimpleAutocompleteTextBox>(form, "workplaceDangerSelector").SelectItem("Шум: Физические");
+        Find<Button>(form, "appendWorkplaceDanger").PerformClick();
+        Assert.Equal("Шум", form.Workplace.Dangers.Single().Name);
+        Assert.Equal(CheckState.Checked, Find<CheckedListBox>(form, "workplaceDangers").GetItemCheckState(0));
     });
 
     [Fact]

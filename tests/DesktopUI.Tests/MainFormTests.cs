@@ -105,7 +105,7 @@ public class MainFormTests
     });
 
     [Fact]
-    public void Save_NewCompany_IsStoredAndSelected_WithMessage_DirtyAndBusyOff() => UiThread.Run(_ =>
+    public void Save_NewCompanyThenNewDanger_AreStoredAndShown_WithMessage_DirtyAndBusyOff() => UiThread.Run(_ =>
     {
         using var form = ShowMainForm(out var provider);
         var tree = Find<TreeView>(form, "companyTree");
@@ -132,11 +132,23 @@ public class MainFormTests
         closer.Start();
         save.PerformClick();
         PumpUntil(() => messages > 0 && !save.Enabled && tab.Enabled);
-        closer.Stop();
 
         Assert.Equal(1, messages);
         Assert.Equal("ЛТК", provider.GetRequiredService<ISearchableRepository<Company>>().GetAll().Single(o => o.Name == "ООО Лютик").ShortName);
         Assert.Equal(("ООО Лютик", 2), (tree.SelectedNode.Text, tree.Nodes.Count));
         Assert.Equal(@"АРМ ""Безопасность""", form.Text);
+
+        tab.SelectedIndex = 0;
+        Find<TextBox>(form, "dangerSearch").Text = "Вибрация";
+        Find<Button>(form, "createDanger").PerformClick();
+        var category = Find<TextBox>(form, "dangerCategory");
+        category.Text = "Физические";
+        category.DataBindings[0].WriteValue();
+        save.PerformClick();
+        PumpUntil(() => messages > 1 && !save.Enabled && tab.Enabled);
+        closer.Stop();
+
+        Assert.Equal(2, messages);
+        Assert.Contains("Вибрация: Физические", Find<ListBox>(form, "dangerList").Items.Cast<Danger>().Select(o => o.ToString()));
     });
 }

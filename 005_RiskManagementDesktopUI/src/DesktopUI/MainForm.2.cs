@@ -316,7 +316,9 @@ namespace RiskManagement.DesktopUI
                 _danger = danger;
 
                 dangerName.DataBindings.Add(nameof(dangerName.Text), _danger, nameof(Danger.Name));
-                dangerCategory.Text = _danger.Category;
+                // категория сохраняется только у новой опасности (DangerRepository.SaveAsync обновляет имя и архивность)
+                dangerCategory.DataBindings.Add(nameof(dangerCategory.Text), _danger, nameof(Danger.Category));
+                dangerCategory.ReadOnly = _danger.Id != default;
 
                 foreach (var item in _directoryInputHandlers)
                 {

@@ -411,7 +411,6 @@ public partial class MainForm
         dangerCategory.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
         dangerCategory.Location = new Point(110, 35);
         dangerCategory.Name = "dangerCategory";
-        dangerCategory.ReadOnly = true;
         dangerCategory.Size = new Size(737, 23);
         dangerCategory.TabIndex = 3;
         // 

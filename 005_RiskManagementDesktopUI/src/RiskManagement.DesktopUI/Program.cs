@@ -1,7 +1,5 @@
-using System.IO;
 using MelviZo.Infrastructure.ReportGenerationService.Impl;
 using MelviZo.Infrastructure.ReportGenerationService.Interfaces;
-using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -24,6 +22,9 @@ public static class Program
     [STAThread]
     private static void Main()
     {
+        // относительные пути настроек (файл базы) - от папки программы, как их читает и миграция FixDangersInStoredJsons
+        Environment.CurrentDirectory = AppFolder;
+
         System.Windows.Forms.Application.EnableVisualStyles();
         System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
 
@@ -48,7 +49,7 @@ public static class Program
     /// <summary> Регистрирует службы программы и главное окно. </summary>
     public static IServiceCollection ConfigureServices(IServiceCollection services, IConfiguration configuration)
     {
-        var connectionString = ResolveDataSource(configuration.GetConnectionString("Default"));
+        var connectionString = configuration.GetConnectionString("Default");
         var libreOfficeHome = configuration["LibreOfficeHome"];
 
         services.AddLogging(builder => builder.AddConfiguration(configuration.GetSection("Logging")).AddConsole())
@@ -81,17 +82,5 @@ public static class Program
         mainForm.SetUser(Environment.UserName);
 
         return mainForm;
-    }
-
-    /// <summary> Относительный путь к файлу базы отсчитывается от папки программы. </summary>
-    private static string ResolveDataSource(string connectionString)
-    {
-        var builder = new SqliteConnectionStringBuilder(connectionString);
-        if (builder.DataSource != ":memory:" && !Path.IsPathRooted(builder.DataSource))
-        {
-            builder.DataSource = Path.Combine(AppFolder, builder.DataSource);
-        }
-
-        return builder.ToString();
     }
 }

@@ -24,7 +24,7 @@ public class MainFormTests
     });
 
     /// <summary> Службы, как их собирает Main (appsettings.json программы рядом с exe), над копией мигрированной базы. </summary>
-    private static IServiceProvider StartServices()
+    internal static IServiceProvider StartServices()
     {
         var database = Path.Combine(Path.GetTempPath(), $"ui-test-{Guid.NewGuid():N}.db");
         File.Copy(Template.Value, database);
@@ -36,9 +36,9 @@ public class MainFormTests
         return new DefaultServiceProviderFactory().CreateServiceProvider(services).CreateScope().ServiceProvider;
     }
 
-    private static T Find<T>(Control root, string name) where T : Control => (T)root.Controls.Find(name, true).Single();
+    internal static T Find<T>(Control root, string name) where T : Control => (T)root.Controls.Find(name, true).Single();
 
-    private static void PumpUntil(Func<bool> condition)
+    internal static void PumpUntil(Func<bool> condition)
     {
         var end = DateTime.Now.AddSeconds(60);
         while (!condition() && DateTime.Now < end)
@@ -50,7 +50,7 @@ public class MainFormTests
     }
 
     // клавиши так, как их присылает Mono/X11: Ctrl = 17, сообщения WM_KEYDOWN/WM_KEYUP
-    private static void PressCtrl(GlobalKeyboardHook hook, int key)
+    internal static void PressCtrl(GlobalKeyboardHook hook, int key)
     {
         foreach (var (msg, code) in new[] { (0x100, 17), (0x100, key), (0x101, key), (0x101, 17) })
         {
@@ -60,7 +60,7 @@ public class MainFormTests
     }
 
     /// <summary> Главное окно, собранное как в Main, над базой с организацией и опасностью; возвращается после загрузки. </summary>
-    private static MainForm ShowMainForm(out IServiceProvider provider)
+    internal static MainForm ShowMainForm(out IServiceProvider provider)
     {
         provider = StartServices();
         var company = new Company { Name = "ООО Ромашка", ShortName = "РМШ" };

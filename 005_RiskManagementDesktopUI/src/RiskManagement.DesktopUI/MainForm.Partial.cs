@@ -519,7 +519,15 @@ namespace RiskManagement.DesktopUI
             {
                 if (MessageBoxHelper.Ask("Не все данные об опасностях рабочих мест заполнены. Исключить их из расчёта и продолжить оценку?"))
                 {
-                    estimate(true);
+                    // без неполных данных может не остаться ни одной опасности: это та же нехватка данных
+                    try
+                    {
+                        estimate(true);
+                    }
+                    catch (Application.Implementation.Exceptions.FatalInsufficientDataException exception)
+                    {
+                        MessageBoxHelper.Error(exception.Message);
+                    }
                 }
             }
         }

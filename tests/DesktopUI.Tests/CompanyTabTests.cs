@@ -28,7 +28,7 @@ public class CompanyTabTests
 
     /// <summary>
     /// Окно, как его строит Main, над базой: опасности «Шум» (с данными справочников), «Пыль» (в профстандарте 01.001) и
-    /// архивная «Старая»; «ООО Ромашка» (Цех 1: Токарь[Шум], Фрезеровщик[Шум без частоты, Пыль]; Цех 2: Сварщик, Маляр)
+    /// архивная «Старая», «Вибрация» (по одному элементу каждого справочника); «ООО Ромашка» (Цех 1: Токарь[Шум], Фрезеровщик[Шум без частоты, Пыль]; Цех 2: Сварщик, Маляр)
     /// и пустая «ЗАО Василёк».
     /// </summary>
     private static MainForm Open(out IServiceProvider provider, out TreeView tree)
@@ -54,6 +54,13 @@ public class CompanyTabTests
             await dangers.SaveAsync(noise);
             await dangers.SaveAsync(dust);
             await dangers.SaveAsync(new Danger { Name = "Старая", Category = "Прочие", IsArchived = true });
+            await dangers.SaveAsync(new Danger
+            {
+                Name = "Вибрация", Category = "Физические",
+                DangerFactors = { new DangerFactor { Value = "Дрожание" } }, DangerSources = { new DangerSource { Value = "Станок" } },
+                EstimateObjects = { new EstimateObject { Value = "Руки" } }, Exposures = { new Exposure { Value = "Периодически", Factor = 2 } },
+                Frequencies = { new Frequency { Value = "Еженедельно", Factor = 0.5 } }, Measures = { new Measure { Value = "Перчатки" } }
+            });
             noise = await dangers.GetAsync(noise.Id);
             dust = await dangers.GetAsync(dust.Id);
         }).Wait();
@@ -409,10 +416,43 @@ public class CompanyTabTests
 
         Select(tree, "ООО Ромашка", "Цех 1", "Токарь", "Шум");
         Assert.Equal(new[] { "Тугоухость: 2" }, Items("workplaceDangerConsequencesInput").Items.Cast<object>().Select(o => o.ToString()));
-        var input = Find<SimpleAutocompleteTextBox>(Find<DirectoryItemGroup>(form, "workplaceDangerConsequencesInput"), "input");
-        input.SelectItem(input.GetSuggestions("Трав").Single());
+        Button Button(string group, string name) => Find<Button>(Find<DirectoryItemGroup>(form, group), name);
+        void Add(string group, string sample)
+        {
+            var input = Find<SimpleAutocompleteTextBox>(Find<DirectoryItemGroup>(form, group), "input");
+            input.SelectItem(input.GetSuggestions(sample).Single());
+        }
+
+        var groups = new[]
+        {
+            ("workplaceDangerFactorsInput", "Дрож"), ("workplaceDangerSourcesInput", "Стан"), ("workplaceEstimationObjectsInput", "Рук"),
+            ("workplaceDangerExposureInput", "Период"), ("workplaceFrequencyInput", "Еженед"), ("workplaceMeasuresInput", "Перч")
+        };
+        foreach (var (group, sample) in groups)
+        {
+            Add(group, sample);
+            Items(group).SelectedIndex = Items(group).Items.Count - 1;
+            Button(group, "deleteButton").PerformClick();
+            Add(group, sample);
+        }
+        Add("workplaceDangerConsequencesInput", "Трав");
         Items("workplaceDangerConsequencesInput").SelectedIndex = 0;
-        Find<Button>(Find<DirectoryItemGroup>(form, "workplaceDangerConsequencesInput"), "deleteButton").PerformClick();
+        using (Dialogs.OnForm<FactorDirectoryItemForm>(factor =>
+               {
+                   Find<NumericUpDown>(factor, "factorInput").Value = 4;
+                   Find<Button>(factor, "okButton").PerformClick();
+               }))
+        {
+            Button("workplaceDangerConsequencesInput", "editButton").PerformClick();
+        }
+        Save(form, texts);
+        var consequences = Stored(provider, "ООО Ромашка").Departments.Single(o => o.Name == "Цех 1").Workplaces.SelectMany(o => o.Dangers).Where(o => o.Name == "Шум")
+            .Select(o => o.Consequences.First().ToString());
+        Assert.Equal(new[] { "Тугоухость: 4", "Тугоухость: 4" }, consequences);
+
+        Select(tree, "ООО Ромашка", "Цех 1", "Токарь", "Шум");
+        Items("workplaceDangerConsequencesInput").SelectedIndex = 0;
+        Button("workplaceDangerConsequencesInput", "deleteButton").PerformClick();
         Assert.Equal(new[] { "Травма: 5" }, Items("workplaceDangerConsequencesInput").Items.Cast<object>().Select(o => o.ToString()));
 
         string[] offered = null;
@@ -433,7 +473,10 @@ public class CompanyTabTests
         var workplaces = Stored(provider, "ООО Ромашка").Departments.Single(o => o.Name == "Цех 1").Workplaces;
         var turner = workplaces.Single(o => o.Name == "Токарь").Dangers.Single();
         Assert.Equal("Травма", turner.Consequences.Single().Value);
-        foreach (var measure in workplaces.SelectMany(o => o.Dangers).Where(o => o.Name == "Шум").Select(o => o.Measures.Single()))
+        Assert.Equal(new[] { "Дрожание", "Станок", "Руки", "Периодически: 2", "Еженедельно: 0.5", "Беруши, Перчатки" },
+            new object[] { turner.DangerFactors.Single(), turner.DangerSources.Single(), turner.EstimateObjects.Single(), turner.Exposures.Last(), turner.Frequencies.Last(), string.Join(", ", turner.Measures) }
+                .Select(o => o.ToString()));
+        foreach (var measure in workplaces.SelectMany(o => o.Dangers).Where(o => o.Name == "Шум").Select(o => o.Measures.First()))
             Assert.Equal(("Беруши", "Ежемесячно", "Мастер"), (measure.Value, measure.Periodicity, measure.Responsible));
 
         Menu(tree, Node(tree, "ООО Ромашка", "Цех 1", "Токарь", "Шум"), "copyWorkplaceDanger");
@@ -510,6 +553,8 @@ public class CompanyTabTests
                    Find<Button>(manager, "addCommissionMember").PerformClick();
 
                    Create("Новая комиссия");
+                   employees.SelectedIndex = 2;
+                   Find<Button>(manager, "setCommissionChairman").PerformClick();
                    Find<Button>(manager, "markCommissionActive").PerformClick();
                    Find<Button>(manager, "ok").PerformClick();
                }))

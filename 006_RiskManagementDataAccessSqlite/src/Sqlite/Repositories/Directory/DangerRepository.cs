@@ -198,14 +198,14 @@ internal class DangerRepository : ISearchableRepository<Danger>
 
         foreach(var item in modifiedDanger.DangerFactors.ToArray())
         {
-            // Attach: новый фактор добавляется, а его уже сохраненные источники не вставляются повторно
+            // Новый фактор добавляется без графа объектов: его источники (из кэша, со ссылками на опасности) берутся ниже
             var stored = item.Id > 0
                 ? await context.DangerFactors.FindAsync(item.Id)
-                : context.Attach(item).Entity;
+                : context.Add(new DangerFactor { Value = item.Value }).Entity;
 
             stored!.Value = item.Value;
-            // Обновление списка из существующих
-            stored.DangerSources.AddRange(item.DangerSources.Select(o => context.DangerSources.Find(o.Id)!));
+            // Обновление списка из существующих (новый источник опасности добавляется вместе с фактором)
+            stored.DangerSources.AddRange(item.DangerSources.Select(o => o.Id > 0 ? context.DangerSources.Find(o.Id)! : o));
             // Удаление удаленных связей
             stored.Dangers.Remove(storedDanger);
             // Изменение связанных связей

@@ -2,6 +2,7 @@ using RiskManagement.Application.Implementation.Enums;
 using RiskManagement.DataAccess.Interfaces.Repositories;
 using RiskManagement.DesktopUI.Abstractions;
 using RiskManagement.DesktopUI.Controls;
+using RiskManagement.DesktopUI.Dialogs.Directories;
 using RiskManagement.Entities.Directory;
 using RiskManagement.Entities.Interfaces;
 
@@ -50,14 +51,25 @@ internal class ProfStandardCodeInputHandler : ADirectoryInputHandler<Danger, Pro
         => _input.SetItems(Danger.ProfStandardCodes.ToArray());
 
     /// <summary>
-    /// Добавляет существующий код профстандарта; текст подсказки имеет вид «код: описание».
+    /// Добавляет код профстандарта; текст подсказки имеет вид «код: описание», новый код вводится в форме.
     /// </summary>
     protected override void Input_OnAdd(object sender, string e)
     {
-        var code = ProfStandardCode.FromString(e)?.value;
-        var directoryItem = _directoryRepository.Get(string.IsNullOrWhiteSpace(code) ? e : code);
+        var parsed = ProfStandardCode.FromString(e);
+        var code = string.IsNullOrWhiteSpace(parsed?.value) ? e : parsed.Value.value;
+        var directoryItem = _directoryRepository.Get(code);
         if (directoryItem is null)
-            return;
+        {
+            var form = new ProfStandardCodeForm();
+
+            form.SetItem(new ProfStandardCode { Value = code, Description = parsed?.alias });
+            form.ShowDialog();
+
+            if (form.DialogResult != DialogResult.OK)
+                return;
+
+            directoryItem = form.GetResult<ProfStandardCode>();
+        }
 
         // Отмена добавления, если код уже связан с опасностью
         if (Danger.ProfStandardCodes.Any(o => o.Id == directoryItem.Id))
@@ -71,10 +83,22 @@ internal class ProfStandardCodeInputHandler : ADirectoryInputHandler<Danger, Pro
     }
 
     /// <summary>
-    /// Коды профстандартов в справочнике опасностей не редактируются.
+    /// Изменяет код и наименование профстандарта (сохраняются вместе с опасностью).
     /// </summary>
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
+        var directoryItem = _input.SelectedItem as ProfStandardCode;
+        var form = new ProfStandardCodeForm();
+
+        form.SetItem(directoryItem);
+        form.ShowDialog();
+
+        if (form.DialogResult == DialogResult.OK)
+        {
+            RefreshInputItemsInternal();
+
+            _changeHandler?.Invoke(directoryItem, DirectoryItemChangeType.Edit);
+        }
     }
 
     protected override void Input_OnDelete(object sender, EventArgs e)

@@ -1,0 +1,198 @@
+using System.Drawing;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using AutoMapper;
+using Microsoft.Extensions.DependencyInjection;
+using RiskManagement.DataAccess.Interfaces.Repositories;
+using RiskManagement.DesktopUI;
+using RiskManagement.DesktopUI.Controls;
+using RiskManagement.DesktopUI.Dialogs.Directories;
+using RiskManagement.DesktopUI.Dialogs.Tools;
+using RiskManagement.DesktopUI.Hooks;
+using RiskManagement.Entities.Company;
+using RiskManagement.Entities.Company.Wrappers;
+using RiskManagement.Entities.Directory;
+using DesktopUIControls.Tests;
+using Xunit;
+using static DesktopUI.Tests.MainFormTests;
+
+namespace DesktopUI.Tests;
+
+/// <summary> Вкладка «Справочники»: поиск, правка опасности и ее справочников, архив, глобальный профстандарт, инструменты. </summary>
+public class DirectoryTabTests
+{
+    private static readonly ProfStandardCode P1 = new() { Value = "01.001", Description = "Токарь" };
+
+    /// <summary> База: «Шум» (01.001, источник «Станок», фактор «Вращение» от него и по элементу каждого справочника),
+    /// «Пыль» (02.002), архивная «Шумовая нагрузка», профстандарты без опасностей 03.003 и 05.005; организация, у
+    /// рабочего места которой профстандарт 01.001 и опасность «Шум». Окно собрано как в Main и загружено. </summary>
+    private static MainForm Start(out IServiceProvider provider)
+    {
+        provider = StartServices();
+        var dangers = provider.GetRequiredService<ISearchableRepository<Danger>>();
+        var noise = new Danger
+        {
+            Name = "Шум", Category = "Физические", ProfStandardCodes = { P1 }, DangerSources = { new DangerSource { Value = "Станок" } },
+            Frequencies = { new Frequency { Value = "Ежедневно", Factor = 2 } }, Exposures = { new Exposure { Value = "Длительное", Factor = 3 } },
+            Consequences = { new Consequence { Value = "Тугоухость", Factor = 4 } }, EstimateObjects = { new EstimateObject { Value = "Цех" } },
+            Measures = { new Measure { Value = "Беруши", Periodicity = "Ежегодно" } }
+        };
+        var services = provider;
+        Task.Run(async () =>
+        {
+            await dangers.SaveAsync(noise);
+            noise = dangers.GetAll().Single();
+            noise.DangerFactors.Add(new DangerFactor { Value = "Вращение", DangerSources = { noise.DangerSources[0] } });
+            await dangers.SaveAsync(noise);
+            await dangers.SaveAsync(new Danger { Name = "Пыль", Category = "Химические", ProfStandardCodes = { new ProfStandardCode { Value = "02.002", Description = "Слесарь" } } });
+            await dangers.SaveAsync(new Danger { Name = "Шумовая нагрузка", Category = "Физические", IsArchived = true });
+            var profStandards = services.GetRequiredService<IExtendedDirectoryRepository<ProfStandardCode>>();
+            await profStandards.SaveAsync(new ProfStandardCode { Value = "03.003", Description = "Сварщик" });
+            await profStandards.SaveAsync(new ProfStandardCode { Value = "05.005", Description = "Маляр" });
+            var stored = dangers.GetAll().Single(o => o.Name == "Шум");
+            var workplace = new Workplace { Name = "Токарь", Code = "01", EmployeeCount = 3, ProfStandardCode = profStandards.Get(o => o.Value == "01.001") };
+            workplace.Dangers.Add(services.GetRequiredService<IMapper>().Map<DangerWrapper>(stored));
+            var company = new Company { Name = "ООО Ромашка", ShortName = "РМШ" };
+            company.Departments.Add(new Department { Name = "Цех 1", Workplaces = { workplace } });
+            await services.GetRequiredService<ISearchableRepository<Company>>().SaveAsync(company);
+        }).Wait();
+
+        var form = Program.CreateMainForm(provider);
+        form.Show();
+        PumpUntil(() => Find<TreeView>(form, "companyTree").Nodes.Count > 0 && Find<TabControl>(form, "tab").Enabled);
+        return form;
+    }
+
+    [Fact]
+    public void Find_ArchiveRestore_GlobalProfStandard() => UiThread.Run(_ =>
+    {
+        using var form = Start(out var provider);
+        var list = Find<ListBox>(form, "dangerList");
+        var search = Find<TextBox>(form, "dangerSearch");
+        string[] Names() => list.Items.Cast<Danger>().Select(o => o.Name).ToArray();
+        Assert.Equal(new[] { "Пыль", "Шум" }, Names());
+
+        // поиск: каждая из клавиш Enter, Escape, Backspace, Delete применяет введенный текст
+        foreach (var (text, key, expected) in new[] { ("шу", Keys.Enter, "Шум"), ("", Keys.Escape, "Пыль,Шум"), ("ыл", Keys.Back, "Пыль"), ("", Keys.Delete, "Пыль,Шум") })
+        {
+            search.Text = text;
+            Key(search, key);
+            Assert.Equal(expected, string.Join(",", Names()));
+        }
+
+        // контекстное меню: показать архивные (серые), восстановить, архивировать, скрыть; каждое изменение сохранено
+        var texts = new List<string>();
+        using var answers = AnswerAll(texts);
+        Menu(list, "Показать архивные элементы");
+        Assert.Equal(new[] { "Пыль", "Шум", "Шумовая нагрузка" }, Names());
+        Assert.Equal(Color.FromArgb(180, 180, 180).ToArgb(), Draw(list, 2));
+        Assert.Equal(Color.White.ToArgb(), Draw(list, 1));
+
+        list.SelectedIndex = 2;
+        Menu(list, "Восстановить выбранные элементы");
+        PumpUntil(() => !Stored(provider, "Шумовая нагрузка").IsArchived && Find<TabControl>(form, "tab").Enabled);
+        list.ClearSelected();
+        list.SetSelected(0, true);
+        list.SetSelected(2, true);
+        Menu(list, "Архивировать выбранные элементы");
+        PumpUntil(() => Stored(provider, "Пыль").IsArchived && Stored(provider, "Шумовая нагрузка").IsArchived && Find<TabControl>(form, "tab").Enabled);
+        Assert.Equal("Выбранные опасности перестанут отображаться в общем перечне. Продолжить?", texts.Single());
+        Menu(list, "Скрыть архивные элементы");
+        Assert.Equal(new[] { "Шум" }, Names());
+        Menu(list, "Показать архивные элементы");
+
+        // глобальный профстандарт: его опасности выделены; открытая опасность получает его (поле мигает), сохраняется
+        var global = Find<SimpleAutocompleteTextBox>(form, "globalProfStandard");
+        var drop = Find<Button>(form, "dropGlobalProfStandard");
+        global.SelectItem("01.001: Токарь");
+        Assert.Equal(("01.001", true), (form.GlobalProfStandardCode.Value, drop.Enabled));
+        Assert.Equal(Color.LightSeaGreen.ToArgb(), Draw(list, 1));
+        Assert.NotEqual(Color.LightSeaGreen.ToArgb(), Draw(list, 0));
+
+        var input = Find<DirectoryItemGroup>(form, "dangerProfStandardCodeInput");
+        var blinked = false;
+        input.BackColorChanged += (_, _) => blinked |= input.BackColor == Color.Gold;
+        list.ClearSelected();
+        list.SelectedIndex = 0;
+        Assert.Equal(new[] { "01.001: Токарь", "02.002: Слесарь" }, Items(input).OrderBy(o => o));
+        Assert.Equal((@"АРМ ""Безопасность""*", false), (form.Text, list.Enabled));
+        PumpUntil(() => blinked);
+        Find<Button>(form, "save").PerformClick();
+        PumpUntil(() => texts.Count == 2 && list.Enabled);
+        Assert.Contains("01.001", Stored(provider, "Пыль").ProfStandardCodes.Select(o => o.Value));
+
+        drop.PerformClick();
+        Assert.Equal((null, "", false), (form.GlobalProfStandardCode, global.Text, drop.Enabled));
+        Assert.NotEqual(Color.LightSeaGreen.ToArgb(), Draw(list, 1));
+    });
+
+    // ---- помощники: ввод, как его делает пользователь, и чтение сохраненного ----
+
+    internal static void Key(Control control, Keys key) =>
+        typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(control, new object[] { new KeyEventArgs(key) });
+
+    internal static Danger Stored(IServiceProvider provider, string name)
+    {
+        var repository = provider.GetRequiredService<ISearchableRepository<Danger>>();
+        repository.Invalidate();
+        return repository.GetAll().Single(o => o.Name == name);
+    }
+
+    private static string[] Items(DirectoryItemGroup group) => Find<ListBox>(group, "items").Items.Cast<object>().Select(o => o.ToString()).ToArray();
+
+    /// <summary> Открывает контекстное меню списка (как правой кнопкой) и выбирает пункт. </summary>
+    private static void Menu(ListBox list, string item)
+    {
+        list.ContextMenuStrip.Show(list, new Point(5, 5));
+        var menuItem = list.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(o => o.Text == item);
+        Assert.True(menuItem.Enabled, item);
+        list.ContextMenuStrip.Close();
+        menuItem.PerformClick();
+    }
+
+    /// <summary> Рисует строку списка (OwnerDraw) и отдает цвет ее фона у правого края. </summary>
+    private static int Draw(ListBox list, int index)
+    {
+        using var bitmap = new Bitmap(300, list.ItemHeight);
+        using var graphics = Graphics.FromImage(bitmap);
+        var bounds = new Rectangle(0, 0, 300, list.ItemHeight);
+        typeof(ListBox).GetMethod("OnDrawItem", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(list, new object[] { new DrawItemEventArgs(graphics, list.Font, bounds, index, DrawItemState.None) });
+        return bitmap.GetPixel(298, list.ItemHeight / 2).ToArgb();
+    }
+
+    /// <summary> Отвечает на каждое сообщение: «Да», если это вопрос, иначе «OK»; тексты - в список. </summary>
+    internal static System.Windows.Forms.Timer AnswerAll(List<string> texts)
+    {
+        var field = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic)!
+            .GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        var timer = new System.Windows.Forms.Timer { Interval = 100 };
+        timer.Tick += (_, _) =>
+        {
+            foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(o => o.GetType().Name == "MessageBoxForm" && o.Visible).ToArray())
+            {
+                texts.Add((string)field.GetValue(box));
+                var buttons = box.Controls.OfType<Button>().ToArray();
+                (buttons.FirstOrDefault(o => o.Text == "Yes") ?? buttons.First(o => o.Text == "OK")).PerformClick();
+            }
+        };
+        timer.Start();
+        return timer;
+    }
+
+    [DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr name);
+    [DllImport("libX11")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+    [DllImport("libX11")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+    [DllImport("libX11")] private static extern int XChangeProperty(IntPtr display, IntPtr window, IntPtr property, IntPtr type, int format, int mode, ref IntPtr data, int count);
+    [DllImport("libX11")] private static extern int XCloseDisplay(IntPtr display);
+
+    /// <summary> Делает окно активным так, как это делает оконный менеджер (под Xvfb его нет): _NET_ACTIVE_WINDOW корня. </summary>
+    private static void Activate(Form form)
+    {
+        var display = XOpenDisplay(IntPtr.Zero);
+        var window = form.Handle;
+        XChangeProperty(display, XDefaultRootWindow(display), XInternAtom(display, "_NET_ACTIVE_WINDOW", false), (IntPtr)33, 32, 0, ref window, 1);
+        XCloseDisplay(display);
+        PumpUntil(() => Form.ActiveForm == form);
+    }
+}

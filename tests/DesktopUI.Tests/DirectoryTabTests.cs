@@ -126,10 +126,110 @@ public class DirectoryTabTests
         Assert.NotEqual(Color.LightSeaGreen.ToArgb(), Draw(list, 1));
     });
 
+    [Fact]
+    public void CreateAndEditDanger_ItemsOfEveryKind_CtrlSSaves_CancelRestores_RemovedSourceLeavesFactors() => UiThread.Run(_ =>
+    {
+        using var form = Start(out var provider);
+        var list = Find<ListBox>(form, "dangerList");
+        var name = Find<TextBox>(form, "dangerName");
+        var save = Find<Button>(form, "save");
+        var cancel = Find<Button>(form, "cancel");
+        Find<TextBox>(form, "dangerSearch").Text = "Вибрация";
+        Find<Button>(form, "createDanger").PerformClick();
+        Assert.Equal(("Вибрация", @"АРМ ""Безопасность""*", true, true, false), (name.Text, form.Text, save.Enabled, cancel.Enabled, list.Enabled));
+        Edit(name, "Вибрация общая");
+        Edit(Find<TextBox>(form, "dangerCategory"), "Физические");
+
+        // по каждому виду: существующий элемент из подсказок, новый через форму, изменение нового, удаление существующего
+        void Value<T>(string value, Action<T> more = null) where T : Form => Dialogs.OnForm<T>(f =>
+        {
+            Find<TextBox>(f, "valueTextBox").Text = value;
+            more?.Invoke(f);
+            Find<Button>(f, "okButton").PerformClick();
+        });
+        void Factor<T>(string value) where T : Form => Value<T>(value, f => Find<NumericUpDown>(f, "factorInput").Value = value.Length);
+        var kinds = new (string Group, string Typed, string Existing, string New, Action<string> Dialog)[]
+        {
+            ("dangerProfStandardCodeInput", "02.0", "02.002: Слесарь", "07.007", v => Value<ProfStandardCodeForm>("07.007", f => Find<TextBox>(f, "descriptionTextBox").Text = "Штукатур" + v.Substring(6))),
+            ("dangerFrequencyInput", "Ежедн", "Ежедневно", "Еженедельно", Factor<FactorDirectoryItemForm>),
+            ("dangerExposuresInput", "Длит", "Длительное", "Кратковременное", Factor<FactorDirectoryItemForm>),
+            ("dangerConsequencesInput", "Туго", "Тугоухость", "Травма", Factor<FactorDirectoryItemForm>),
+            ("dangerSourcesInput", "Стан", "Станок", "Пресс", v => Value<SimpleDirectoryItemForm>(v)),
+            ("dangerEstimationObjectsInput", "Це", "Цех", "Участок", v => Value<SimpleDirectoryItemForm>(v)),
+            ("dangerMeasuresInput", "Беру", "Беруши", "Наушники", v => Value<MeasureForm>(v, f => (Find<ComboBox>(f, "periodicityComboBox").Text, Find<ComboBox>(f, "responsibleComboBox").Text) = ("Ежемесячно", "Мастер"))),
+            ("dangerFactorsInput", "Вращ", "Вращение", "Удар", v => Value<DangerFactorForm>(v, f => Find<CheckedListBox>(f, "sourcesList").SetItemChecked(0, true))),
+        };
+        foreach (var (group, typed, existing, added, dialog) in kinds)
+        {
+            var input = Find<DirectoryItemGroup>(form, group);
+            var text = Find<SimpleAutocompleteTextBox>(input, "input").Controls.OfType<TextBox>().Single();
+            text.Text = typed;
+            Assert.Equal(existing, (string)form.Controls.OfType<ListBox>().Single(o => o.Visible).SelectedItem);
+            Key(text, Keys.Enter);
+            dialog(added);
+            text.Text = added;
+            Key(text, Keys.Enter);
+            var items = Find<ListBox>(input, "items");
+            Assert.Equal(new[] { existing.Split(':')[0], added }, Items(input).Select(o => o.Split(':', '(')[0].Trim()));
+
+            items.SelectedIndex = 1;
+            dialog(added + " 2");
+            Find<Button>(input, "editButton").PerformClick();
+            items.SelectedIndex = 0;
+            Find<Button>(input, "deleteButton").PerformClick();
+            Assert.Equal(1, items.Items.Count);
+        }
+        Assert.Equal(@"АРМ ""Безопасность""*", form.Text);
+
+        var texts = new List<string>();
+        using var answers = AnswerAll(texts);
+        Activate(form);
+        PressCtrl(provider.GetRequiredService<GlobalKeyboardHook>(), 'S');
+        PumpUntil(() => texts.Count == 1 && list.Enabled);
+        var danger = Stored(provider, "Вибрация общая");
+        Assert.Equal(("Готово", "Физические", @"АРМ ""Безопасность"""), (texts[0], danger.Category, form.Text));
+        Assert.Equal("07.007: Штукатур 2", danger.ProfStandardCodes.Single().ToString());
+        Assert.Equal(("Еженедельно 2", 13d), (danger.Frequencies.Single().Value, danger.Frequencies.Single().Factor));
+        Assert.Equal(("Кратковременное 2", 17d), (danger.Exposures.Single().Value, danger.Exposures.Single().Factor));
+        Assert.Equal(("Травма 2", 8d), (danger.Consequences.Single().Value, danger.Consequences.Single().Factor));
+        Assert.Equal(("Пресс 2", "Участок 2"), (danger.DangerSources.Single().Value, danger.EstimateObjects.Single().Value));
+        Assert.Equal(("Наушники 2", "Ежемесячно", "Мастер"), (danger.Measures.Single().Value, danger.Measures.Single().Periodicity, danger.Measures.Single().Responsible));
+        Assert.Equal(("Удар 2", "Пресс 2"), (danger.DangerFactors.Single().Value, danger.DangerFactors.Single().DangerSources.Single().Value));
+        // список и подсказки обновлены
+        Assert.Contains("Вибрация общая", list.Items.Cast<Danger>().Select(o => o.Name));
+        Assert.Contains("Вибрация общая: Физические", Find<SimpleAutocompleteTextBox>(form, "workplaceDangerSelector").GetSuggestions("Вибрация"));
+        Assert.Contains("Еженедельно 2", Find<SimpleAutocompleteTextBox>(Find<DirectoryItemGroup>(form, "dangerFrequencyInput"), "input").GetSuggestions("Еженед"));
+
+        // отмена возвращает сохраненное
+        Edit(name, "Вибрация местная");
+        Assert.True(cancel.Enabled);
+        cancel.PerformClick();
+        Assert.Equal(("Вибрация общая", false, true), (name.Text, save.Enabled, list.Enabled));
+
+        // удаленный источник опасности уходит из ее факторов; сохранено кнопкой
+        list.ClearSelected();
+        list.SelectedIndex = list.Items.Cast<Danger>().ToList().FindIndex(o => o.Name == "Шум");
+        var sources = Find<DirectoryItemGroup>(form, "dangerSourcesInput");
+        Find<ListBox>(sources, "items").SelectedIndex = 0;
+        Find<Button>(sources, "deleteButton").PerformClick();
+        Assert.Equal(("Вращение", 0), (Items(Find<DirectoryItemGroup>(form, "dangerFactorsInput")).Single(), ((Danger)list.SelectedItem).DangerFactors.Single().DangerSources.Count));
+        save.PerformClick();
+        PumpUntil(() => texts.Count == 2 && list.Enabled);
+        var noise = Stored(provider, "Шум");
+        Assert.Equal((0, "Вращение", 0), (noise.DangerSources.Count, noise.DangerFactors.Single().Value, noise.DangerFactors.Single().DangerSources.Count));
+    });
+
     // ---- помощники: ввод, как его делает пользователь, и чтение сохраненного ----
 
     internal static void Key(Control control, Keys key) =>
         typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(control, new object[] { new KeyEventArgs(key) });
+
+    /// <summary> Ввод в поле с привязкой, как при уходе фокуса из поля. </summary>
+    private static void Edit(TextBox box, string text)
+    {
+        box.Text = text;
+        box.DataBindings[0].WriteValue();
+    }
 
     internal static Danger Stored(IServiceProvider provider, string name)
     {

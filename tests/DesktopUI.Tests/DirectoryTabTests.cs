@@ -21,8 +21,6 @@ namespace DesktopUI.Tests;
 /// <summary> Вкладка «Справочники»: поиск, правка опасности и ее справочников, архив, глобальный профстандарт, инструменты. </summary>
 public class DirectoryTabTests
 {
-    private static readonly ProfStandardCode P1 = new() { Value = "01.001", Description = "Токарь" };
-
     /// <summary> База: «Шум» (01.001, источник «Станок», фактор «Вращение» от него и по элементу каждого справочника),
     /// «Пыль» (02.002), архивная «Шумовая нагрузка», профстандарты без опасностей 03.003 и 05.005; организация, у
     /// рабочего места которой профстандарт 01.001 и опасность «Шум». Окно собрано как в Main и загружено. </summary>
@@ -32,7 +30,7 @@ public class DirectoryTabTests
         var dangers = provider.GetRequiredService<ISearchableRepository<Danger>>();
         var noise = new Danger
         {
-            Name = "Шум", Category = "Физические", ProfStandardCodes = { P1 }, DangerSources = { new DangerSource { Value = "Станок" } },
+            Name = "Шум", Category = "Физические", ProfStandardCodes = { new ProfStandardCode { Value = "01.001", Description = "Токарь" } }, DangerSources = { new DangerSource { Value = "Станок" } },
             Frequencies = { new Frequency { Value = "Ежедневно", Factor = 2 } }, Exposures = { new Exposure { Value = "Длительное", Factor = 3 } },
             Consequences = { new Consequence { Value = "Тугоухость", Factor = 4 } }, EstimateObjects = { new EstimateObject { Value = "Цех" } },
             Measures = { new Measure { Value = "Беруши", Periodicity = "Ежегодно" } }
@@ -217,6 +215,96 @@ public class DirectoryTabTests
         PumpUntil(() => texts.Count == 2 && list.Enabled);
         var noise = Stored(provider, "Шум");
         Assert.Equal((0, "Вращение", 0), (noise.DangerSources.Count, noise.DangerFactors.Single().Value, noise.DangerFactors.Single().DangerSources.Count));
+    });
+
+    [Fact]
+    public void UnlinkingAProfStandardThatWorkplacesUse_AsksAndSavingRemovesTheDangerFromThoseWorkplaces() => UiThread.Run(_ =>
+    {
+        using var form = Start(out var provider);
+        var list = Find<ListBox>(form, "dangerList");
+        list.SelectedIndex = 1;
+        var input = Find<DirectoryItemGroup>(form, "dangerProfStandardCodeInput");
+        Find<ListBox>(input, "items").SelectedIndex = 0;
+        var texts = new List<string>();
+        using var answers = AnswerAll(texts);
+        Find<Button>(input, "deleteButton").PerformClick();
+        Assert.Equal("Удалить также связь с опасностью для рабочих мест организаций, которые связаны с данным профстандартом?", texts.Single());
+
+        Find<Button>(form, "save").PerformClick();
+        PumpUntil(() => texts.Count == 2 && list.Enabled);
+        var companies = provider.GetRequiredService<ISearchableRepository<Company>>();
+        companies.Invalidate();
+        Assert.Empty(companies.GetAll().Single().Departments.Single().Workplaces.Single().Dangers);
+        Assert.Empty(Stored(provider, "Шум").ProfStandardCodes);
+    });
+
+    [Fact]
+    public void Toolbar_CreateBySample_AssignBySample_BatchAssign_BatchUnlink() => UiThread.Run(_ =>
+    {
+        using var form = Start(out var provider);
+        var profStandards = provider.GetRequiredService<IExtendedDirectoryRepository<ProfStandardCode>>();
+        string Linked(string code) => string.Join(",", profStandards.Get(code).Dangers.Select(o => o.Name).OrderBy(o => o));
+        var toolStrip = Find<ToolStrip>(form, "toolStrip");
+        var texts = new List<string>();
+        using var answers = AnswerAll(texts);
+        void Run(string button, Func<bool> done)
+        {
+            toolStrip.Items[button].PerformClick();
+            PumpUntil(() => done() && toolStrip.Enabled);
+        }
+
+        // «Создать профстандарт по образцу»: код, наименование, опасности образца
+        using var create = Dialogs.OnForm<CreateProfStandardBySample>(f =>
+        {
+            Find<SimpleAutocompleteTextBox>(f, "sampleProfStandard").SelectItem("01.001: Токарь");
+            (Find<TextBox>(f, "code").Text, Find<TextBox>(f, "description").Text) = ("04.004", "Фрезеровщик");
+            Find<Button>(f, "apply").PerformClick();
+        });
+        Run("createProfStandardBySample", () => texts.Count == 1);
+        Assert.Equal("Готово", texts[0]);
+        Assert.Equal(("Готово", "Шум", "Фрезеровщик"), (texts[0], Linked("04.004"), profStandards.Get("04.004").Description));
+
+        // «Привязка опасностей по образцу»: цель без новых опасностей отклонена; 02.002 получает «Шум» и становится глобальным
+        using var assign = Dialogs.OnForm<AssignDangersBySampleForm>(f =>
+        {
+            Find<SimpleAutocompleteTextBox>(f, "sourceProfstandard").SelectItem("01.001: Токарь");
+            var target = Find<SimpleAutocompleteTextBox>(f, "targetProfstandard");
+            var dangers = Find<CheckedListBox>(f, "sourceDangers");
+            target.SelectItem("04.004: Фрезеровщик");
+            dangers.SetItemChecked(0, true);
+            Find<Button>(f, "apply").PerformClick();
+            target.SelectItem("02.002: Слесарь");
+            dangers.SetItemChecked(0, false);
+            dangers.SetItemChecked(0, true);
+            Find<Button>(f, "apply").PerformClick();
+        });
+        Run("assignDangersBySample", () => form.GlobalProfStandardCode != null);
+        Assert.Equal(new[] { "Для целевого профстандарта не заданы новые опасности", "Связать выбранные опасности с выбранным целевым профстанадртом?" }, texts.Skip(1));
+        Assert.Equal(("Пыль,Шум", "02.002"), (Linked("02.002"), form.GlobalProfStandardCode.Value));
+
+        // пакетное связывание: «Пыль» с 03.003
+        using var batch = Dialogs.OnForm<DangersBatchAssignForm>(f =>
+        {
+            Find<SimpleAutocompleteTextBox>(f, "dangerFilter").SelectItem("Пыль: Химические");
+            Find<SimpleAutocompleteTextBox>(f, "profStandardFilter").SelectItem("03.003: Сварщик");
+            Find<Button>(f, "apply").PerformClick();
+        });
+        Run("dangersBatchAssign", () => texts.Count == 5);
+        Assert.Equal(("Готово", "Пыль"), (texts[4], Linked("03.003")));
+
+        // пакетное удаление связей: 05.005 без опасностей отклонен; отмеченный 03.003 теряет связи
+        using var unlink = Dialogs.OnForm<DangersBatchUnlinkForm>(f =>
+        {
+            Find<SimpleAutocompleteTextBox>(f, "profStandardFilter").SelectItem("05.005: Маляр");
+            Find<Button>(f, "apply").PerformClick();
+            var items = Find<CheckedListBox>(f, "profStandards");
+            items.SetItemChecked(items.Items.Cast<ProfStandardCode>().ToList().FindIndex(o => o.Value == "03.003"), true);
+            typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(items, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+            Find<Button>(f, "apply").PerformClick();
+        });
+        Run("dangersBatchUnlink", () => texts.Count == 8);
+        Assert.Equal("Ни один из выбранных профстандартов не связан с опасностями", texts[5]);
+        Assert.Equal(("Готово", "", "02.002"), (texts[7], Linked("03.003"), string.Join(",", Stored(provider, "Пыль").ProfStandardCodes.Select(o => o.Value))));
     });
 
     // ---- помощники: ввод, как его делает пользователь, и чтение сохраненного ----

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using Microsoft.Extensions.DependencyInjection;
+using RiskManagement.Application.Interfaces.Options;
 using RiskManagement.DataAccess.Interfaces.Repositories;
 using RiskManagement.DesktopUI;
 using RiskManagement.DesktopUI.Controls;
@@ -23,16 +24,23 @@ public class MainFormTests
         return Path.Combine(Bin, "risk.db");
     });
 
-    /// <summary> Службы, как их собирает Main (appsettings.json программы рядом с exe), над копией мигрированной базы. </summary>
-    internal static IServiceProvider StartServices()
+    /// <summary>
+    /// Службы, как их собирает Main (appsettings.json программы рядом с exe), над копией мигрированной базы; с settingsFolder -
+    /// над копией appsettings.json в этой папке, куда и записываются настройки сеанса.
+    /// </summary>
+    internal static IServiceProvider StartServices(string? settingsFolder = null)
     {
+        if (settingsFolder != null)
+            File.Copy(Path.Combine(Bin, Program.SETTINGS_FILE), Path.Combine(settingsFolder, Program.SETTINGS_FILE));
         var database = Path.Combine(Path.GetTempPath(), $"ui-test-{Guid.NewGuid():N}.db");
         File.Copy(Template.Value, database);
-        var configuration = Program.LoadConfiguration(Bin);
+        var configuration = Program.LoadConfiguration(settingsFolder ?? Bin);
         configuration["ConnectionStrings:Default"] = $"Data Source={database}";
 
         var services = new ServiceCollection();
         Program.ConfigureServices(services, configuration);
+        if (settingsFolder != null)
+            services.ConfigureWritable<SessionOptions>(configuration.GetSection(nameof(SessionOptions)), Path.Combine(settingsFolder, Program.SETTINGS_FILE));
         return new DefaultServiceProviderFactory().CreateServiceProvider(services).CreateScope().ServiceProvider;
     }
 

@@ -177,6 +177,7 @@ public class CompanyReportsTests
         PumpUntil(() => shownDate != DateTime.MinValue);
         messages.Stop();
         Assert.Equal(("Базовая отчётность!", new DateTime(2024, 5, 6), 2), (offered, shownDate.Date, texts.Count));
+        System.IO.Directory.Delete(settings, true);
     });
 
     [Fact]
@@ -217,6 +218,7 @@ public class CompanyReportsTests
             Assert.Equal("Для подразделения \"Цех 3\" не выполнена оценка опасностей", texts[1]);
             Assert.Empty(System.IO.Directory.GetFiles(output));
         }
+        System.IO.Directory.Delete(settings, true);
     });
 
     [Fact]

@@ -547,7 +547,10 @@ public class CompanyTabTests
                    }
                    members.SelectedIndex = 1;
                    Find<Button>(manager, "moveCommissionMemberUp").PerformClick();
-                   members.SelectedIndex = 1;
+                   Assert.Equal("Сидоров С.С. (Мастер)", members.Items[0].ToString());
+                   members.SelectedIndex = 0;
+                   Find<Button>(manager, "moveCommissionMemberDown").PerformClick();
+                   members.SelectedIndex = 0;
                    Find<Button>(manager, "removeCommissionMember").PerformClick();
                    employees.SelectedIndex = 1;
                    Find<Button>(manager, "addCommissionMember").PerformClick();

@@ -620,6 +620,7 @@ public class CompanyTabTests
             grid.Rows.Cast<DataGridViewRow>().Select(o => $"{o.HeaderCell.Value}|{o.Cells[0].Value}|{o.Cells[1].Value}|{o.Cells[2].Value}|{o.Cells[3].Value}|{o.Cells[3].Style.BackColor}"));
         Save(form, texts);
         Assert.Equal(new[] { "Пыль", "Шум" }, Stored(provider, "ООО Ромашка").RiskEstimate.SharedDangerRiskEstimates.Select(o => o.DangerName).OrderBy(o => o));
+        Assert.Equal(new[] { "Пыль", "Шум" }, grid.Rows.Cast<DataGridViewRow>().Select(o => o.HeaderCell.Value)); // оценка, прочитанная из базы
 
         texts.Clear();
         Select(tree, "ООО Ромашка");

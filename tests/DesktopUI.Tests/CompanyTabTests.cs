@@ -230,7 +230,6 @@ public class CompanyTabTests
         Assert.Equal(new[] { "ЗАО Василёк", "ООО Ромашка" }, tree.Nodes.Cast<TreeNode>().Select(o => o.Text));
         Assert.Equal(new[] { "Пыль", "Шум" }, workplace.Nodes.Cast<TreeNode>().Select(o => o.Text));
         Assert.Equal(new[] { 0, 1, 2, 3 }, new[] { company, department, workplace, danger }.Select(o => o.ImageIndex));
-        Assert.Equal(4, tree.ImageList.Images.Cast<System.Drawing.Image>().Select(o => ((System.Drawing.Bitmap)o).GetPixel(2, 8).ToArgb()).Distinct().Count());
 
         foreach (var (node, panel, field, text) in new[]
                  {

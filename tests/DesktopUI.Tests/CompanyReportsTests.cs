@@ -10,7 +10,6 @@ using RiskManagement.DesktopUI.Dialogs;
 using RiskManagement.DesktopUI.Dialogs.Tools;
 using RiskManagement.Entities.Company;
 using RiskManagement.Entities.Company.Wrappers;
-using DesktopUIControls.Tests;
 using Xunit;
 using static DesktopUI.Tests.MainFormTests;
 

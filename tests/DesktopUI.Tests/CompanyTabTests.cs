@@ -15,7 +15,6 @@ using RiskManagement.Entities.Company;
 using RiskManagement.Entities.Company.Wrappers;
 using RiskManagement.Entities.Directory;
 using RiskManagement.Reporting.Interfaces;
-using DesktopUIControls.Tests;
 using Xunit;
 using static DesktopUI.Tests.MainFormTests;
 

@@ -12,7 +12,6 @@ using RiskManagement.DesktopUI.Hooks;
 using RiskManagement.Entities.Company;
 using RiskManagement.Entities.Company.Wrappers;
 using RiskManagement.Entities.Directory;
-using DesktopUIControls.Tests;
 using Xunit;
 using static DesktopUI.Tests.MainFormTests;
 

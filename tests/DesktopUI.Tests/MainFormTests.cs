@@ -7,7 +7,6 @@ using RiskManagement.DesktopUI.Controls;
 using RiskManagement.DesktopUI.Hooks;
 using RiskManagement.Entities.Company;
 using RiskManagement.Entities.Directory;
-using DesktopUIControls.Tests;
 using Xunit;
 
 namespace DesktopUI.Tests;

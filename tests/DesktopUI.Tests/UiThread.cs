@@ -1,6 +1,6 @@
 using System.Runtime.ExceptionServices;
 
-namespace DesktopUIControls.Tests;
+namespace DesktopUI.Tests;
 
 /// <summary> Mono's WinForms wants every form of the run on one thread: tests run their steps on this one. </summary>
 internal static class UiThread

@@ -109,6 +109,16 @@ public class MainFormTests
         Find<Button>(form, "appendWorkplaceDanger").PerformClick();
         Assert.Equal("Шум", form.Workplace.Dangers.Single().Name);
         Assert.Equal(CheckState.Checked, Find<CheckedListBox>(form, "workplaceDangers").GetItemCheckState(0));
+
+        // окно с обеими вкладками; закрытие с несохранёнными изменениями спрашивает
+        Assert.Equal(new[] { "Справочники", "Организации" }, Find<TabControl>(form, "tab").TabPages.Cast<TabPage>().Select(o => o.Text));
+        Assert.StartsWith(@"АРМ ""Безопасность""", form.Text);
+        var texts = new List<string>();
+        var answers = Dialogs.AnswerMessages("No", texts);
+        form.Close();
+        answers.Stop();
+        Assert.Equal(new[] { "Закрыть без сохранения?" }, texts);
+        Assert.True(form.Visible);
     });
 
     [Fact]

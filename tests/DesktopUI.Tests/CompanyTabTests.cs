@@ -352,9 +352,7 @@ public class CompanyTabTests
         Find<Button>(form, "addWorkplace").PerformClick();
         Assert.Equal("Новое рабочее место", Find<TextBox>(form, "workplaceName").Text);
         Type(form, "workplaceCode", "05");
-        var count = Find<NumericUpDown>(form, "workplaceEmployeeCount");
-        count.Value = 250;
-        count.DataBindings[0].WriteValue();
+        Find<NumericUpDown>(form, "workplaceEmployeeCount").Value = 250;
 
         var profStandard = Find<SimpleAutocompleteTextBox>(form, "workplaceProfStandardCodeSearch");
         profStandard.SelectItem(profStandard.GetSuggestions("01.001").Single());
@@ -402,6 +400,56 @@ public class CompanyTabTests
         PumpUntil(() => Node(tree, "ООО Ромашка", "Цех 2").Nodes.Count == 2);
         Assert.Equal("Данные о рабочем месте будут удалены без возможности восстановления. Продолжить?", texts.Single());
         Assert.DoesNotContain(Workplaces(provider), o => o.Id == stored.Id);
+    });
+
+    [Fact]
+    public void EditsAfterSwitchingNodes_AreStoredOnTheRecordShownOnly() => UiThread.Run(_ =>
+    {
+        using var form = Open(out var provider, out var tree);
+        var texts = new List<string>();
+        using var answers = Answer(texts, "Yes", "OK");
+        var save = Find<Button>(form, "save");
+
+        Select(tree, "ООО Ромашка", "Цех 1");
+        Select(tree, "ООО Ромашка", "Цех 2");
+        TypeAndLeave(Find<TextBox>(form, "departmentAddress"), "ул. Складская, 2", save);
+        Save(form, texts);
+        var departments = Stored(provider, "ООО Ромашка").Departments;
+        Assert.Equal((null, "ул. Складская, 2"), (departments.Single(o => o.Name == "Цех 1").Address, departments.Single(o => o.Name == "Цех 2").Address));
+
+        // рабочее место добавлено, пока было показано другое
+        Select(tree, "ООО Ромашка", "Цех 2", "Сварщик");
+        Menu(tree, Node(tree, "ООО Ромашка", "Цех 2"), "createWorkplace");
+        TypeAndLeave(Find<TextBox>(form, "workplaceName"), "Электрик", save);
+        Find<NumericUpDown>(form, "workplaceEmployeeCount").UpButton();
+        Save(form, texts);
+        Assert.Equal(new[] { "Маляр 1", "Сварщик 1", "Электрик 1" },
+            Stored(provider, "ООО Ромашка").Departments.Single(o => o.Name == "Цех 2").Workplaces.Select(o => $"{o.Name} {o.EmployeeCount}").OrderBy(o => o));
+    });
+
+    [Fact]
+    public void EmployeeCount_ChangedByArrowsOrTypedAfterChoosingTheProfStandard_IsStored() => UiThread.Run(_ =>
+    {
+        using var form = Open(out var provider, out var tree);
+        var texts = new List<string>();
+        using var answers = Answer(texts, "Yes", "OK");
+        var save = Find<Button>(form, "save");
+        var count = Find<NumericUpDown>(form, "workplaceEmployeeCount");
+        var id = ((Workplace)Select(tree, "ООО Ромашка", "Цех 2", "Сварщик").Tag).Id;
+
+        count.UpButton();
+        count.UpButton();
+        Save(form, texts);
+        Assert.Equal(3u, Workplaces(provider).Single(o => o.Id == id).EmployeeCount);
+
+        var profStandard = Find<SimpleAutocompleteTextBox>(form, "workplaceProfStandardCodeSearch");
+        profStandard.SelectItem(profStandard.GetSuggestions("01.001").Single());
+        foreach (var typed in new[] { "5", "6" })
+        {
+            TypeAndLeave(count.Controls.OfType<TextBox>().Single(), typed, save);
+            Save(form, texts);
+            Assert.Equal(uint.Parse(typed), Workplaces(provider).Single(o => o.Id == id).EmployeeCount);
+        }
     });
 
     [Fact]

@@ -217,6 +217,25 @@ public class DirectoryTabTests
     });
 
     [Fact]
+    public void CtrlS_StoresTheTextTypedInTheFocusedField() => UiThread.Run(_ =>
+    {
+        using var form = Start(out var provider);
+        var list = Find<ListBox>(form, "dangerList");
+        list.SelectedIndex = 1;
+        var name = Find<TextBox>(form, "dangerName");
+        var texts = new List<string>();
+        using var answers = AnswerAll(texts);
+        Activate(form);
+        UiThread.Pump();
+        name.Focus();
+        name.Text = "Шум производственный";
+        PressCtrl(provider.GetRequiredService<GlobalKeyboardHook>(), 'S');
+        PumpUntil(() => texts.Count == 1 && list.Enabled);
+        Assert.Equal(("Готово", "Шум производственный"), (texts[0], name.Text));
+        Assert.Equal("Физические", Stored(provider, "Шум производственный").Category);
+    });
+
+    [Fact]
     public void UnlinkingAProfStandardThatWorkplacesUse_AsksAndSavingRemovesTheDangerFromThoseWorkplaces() => UiThread.Run(_ =>
     {
         using var form = Start(out var provider);

@@ -56,6 +56,14 @@ public class MainFormTests
         Assert.True(condition(), "timeout");
     }
 
+    /// <summary> Ввод, как у пользователя: фокус в поле, набранный текст, затем фокус уходит на next, и поле проверяется. </summary>
+    internal static void TypeAndLeave(Control box, string text, Control next)
+    {
+        box.Focus();
+        box.Text = text;
+        next.Focus();
+    }
+
     // клавиши так, как их присылает Mono/X11: Ctrl = 17, сообщения WM_KEYDOWN/WM_KEYUP
     internal static void PressCtrl(GlobalKeyboardHook hook, int key)
     {

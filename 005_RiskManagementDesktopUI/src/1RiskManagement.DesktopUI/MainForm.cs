@@ -146,6 +146,9 @@ namespace RiskManagement.DesktopUI
         {
             foreach (Control control in controls)
             {
+                // под Mono очищенная привязка по-прежнему пишет в свой объект при проверке поля
+                foreach (Binding binding in control.DataBindings)
+                    binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
                 control.DataBindings.Clear();
             }
         }

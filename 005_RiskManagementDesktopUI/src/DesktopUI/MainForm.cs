@@ -294,6 +294,8 @@ namespace RiskManagement.DesktopUI
                                       {
                                           if (Form.ActiveForm == this && Dirty)
                                           {
+                                              // поле с фокусом не проверено, его привязка еще не записала введенное
+                                              ValidateChildren();
                                               await SaveAsync();
                                           }
                                       };

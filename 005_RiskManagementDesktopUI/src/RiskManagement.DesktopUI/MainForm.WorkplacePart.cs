@@ -31,7 +31,8 @@ namespace RiskManagement.DesktopUI
             workplaceName.DataBindings.Add("Text", workplace, "Name");
             workplaceCode.DataBindings.Add("Text", workplace, "Code");
             workplaceClassifierCode.DataBindings.Add("Text", workplace, "ClassifierCode");
-            workplaceEmployeeCount.DataBindings.Add("Value", workplace, "EmployeeCount");
+            // численность меняется и стрелками, без ухода фокуса: значение пишется при каждом изменении
+            workplaceEmployeeCount.DataBindings.Add("Value", workplace, "EmployeeCount", false, DataSourceUpdateMode.OnPropertyChanged);
             workplaceEmployeeCount.Text = workplace.EmployeeCount.ToString();
 
             workplaceProfStandardCode.Text = workplace.ProfStandardCode == null
@@ -53,6 +54,15 @@ namespace RiskManagement.DesktopUI
         private void InitializeWorkplacePart()
         {
             appendWorkplaceDanger.Enabled = false;
+
+            // Mono не разбирает набранное число в Value, если перед этим текст поля заменялся тем же текстом
+            workplaceEmployeeCount.Validating += (_, _) =>
+            {
+                if (decimal.TryParse(workplaceEmployeeCount.Text, out var count))
+                {
+                    workplaceEmployeeCount.Value = Math.Max(workplaceEmployeeCount.Minimum, Math.Min(workplaceEmployeeCount.Maximum, count));
+                }
+            };
 
             workplaceDangerSelector.AutocompleteItems = _dangersAutoCompleteSource;
             workplaceDangerSelector.ClearInputOnItemSelect = false;

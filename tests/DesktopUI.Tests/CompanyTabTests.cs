@@ -602,6 +602,14 @@ public class CompanyTabTests
                    Find<Button>(manager, "addCommissionMember").PerformClick();
 
                    Create("Новая комиссия");
+                   // участник действующей комиссии входит и в новую, но один раз
+                   var add = Find<Button>(manager, "addCommissionMember");
+                   employees.SelectedIndex = 1;
+                   Assert.True(add.Enabled);
+                   add.PerformClick();
+                   employees.SelectedIndex = 0;
+                   employees.SelectedIndex = 1;
+                   Assert.False(add.Enabled);
                    employees.SelectedIndex = 2;
                    Find<Button>(manager, "setCommissionChairman").PerformClick();
                    Find<Button>(manager, "markCommissionActive").PerformClick();

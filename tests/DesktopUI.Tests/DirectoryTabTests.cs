@@ -197,6 +197,13 @@ public class DirectoryTabTests
         Assert.Contains("Вибрация общая: Физические", Find<SimpleAutocompleteTextBox>(form, "workplaceDangerSelector").GetSuggestions("Вибрация"));
         Assert.Contains("Еженедельно 2", Find<SimpleAutocompleteTextBox>(Find<DirectoryItemGroup>(form, "dangerFrequencyInput"), "input").GetSuggestions("Еженед"));
 
+        // пустое наименование отмечено и не сохраняется
+        Edit(name, "");
+        save.PerformClick();
+        var errors = (ErrorProvider)typeof(MainForm).GetField("errorProvider", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form);
+        Assert.Equal(("Необходимо задать значение", true), (errors.GetError(name), save.Enabled));
+        Assert.Equal("Физические", Stored(provider, "Вибрация общая").Category);
+
         // отмена возвращает сохраненное
         Edit(name, "Вибрация местная");
         Assert.True(cancel.Enabled);
@@ -292,9 +299,8 @@ public class DirectoryTabTests
             dangers.SetItemChecked(0, true);
             Find<Button>(f, "apply").PerformClick();
             target.SelectItem("02.002: Слесарь");
-            dangers.SetItemChecked(0, false);
-            dangers.SetItemChecked(0, true);
             Find<Button>(f, "apply").PerformClick();
+            f.Close(); // при отказе окно осталось бы открытым
         });
         Run("assignDangersBySample", () => form.GlobalProfStandardCode != null);
         Assert.Equal(new[] { "Для целевого профстандарта не заданы новые опасности", "Связать выбранные опасности с выбранным целевым профстанадртом?" }, texts.Skip(1));

@@ -78,7 +78,7 @@ namespace RiskManagement.DesktopUI
         private async Task SaveAsync()
         {
             var isDirectoryMode = IsDirectoryMode;
-            if (!isDirectoryMode && HighlightValidationErrors(ValidateCompanyInput()))
+            if (HighlightValidationErrors(isDirectoryMode ? ValidateDirectoryInput() : ValidateCompanyInput()))
                 return;
 
             SetBusy(true);

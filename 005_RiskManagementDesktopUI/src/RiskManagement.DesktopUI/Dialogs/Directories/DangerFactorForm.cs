@@ -157,7 +157,7 @@ public class DangerFactorForm : Form
         ShowInTaskbar = false;
         StartPosition = FormStartPosition.CenterScreen;
         Text = "Фактор опасности";
-        sourcesGroupBox.ResumeLayout(false);
+        sourcesGroupBox.ResumeLayout();
         ResumeLayout(false);
         PerformLayout();
     }

@@ -88,7 +88,7 @@ public class AssignDangersBySampleForm : Form
 
             ProfStandard = _profStandardRepository.Get(code.Value.value);
 
-            FillTargetDangers();
+            FillTargetDangers(sourceDangers.CheckedItems.Cast<Danger>().ToArray());
             UpdateInputAvailability();
         };
         

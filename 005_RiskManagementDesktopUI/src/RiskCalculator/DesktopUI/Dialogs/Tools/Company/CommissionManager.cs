@@ -31,8 +31,8 @@ namespace RiskManagement.DesktopUI.Dialogs.Tools.Company {
       var isNotFirst = commissionMembers.SelectedIndex != 0;
 
       if (employeeSelected) {
-        bool? isNotMemberYet = _company.ActiveCommission?.Members.All((o) => o.Employee != selectedEmployee);
-        canBeAdded = isNotMemberYet == true && selectedEmployee != _company.ActiveCommission?.Chairman;
+        bool? isNotMemberYet = _commission?.Members.All((o) => o.Employee != selectedEmployee);
+        canBeAdded = isNotMemberYet == true && selectedEmployee != _commission?.Chairman;
       }
 
       setCommissionChairman.Enabled = employeeSelected && commissionSelected;

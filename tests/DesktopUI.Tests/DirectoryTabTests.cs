@@ -78,6 +78,7 @@ public class DirectoryTabTests
         }
 
         // контекстное меню: показать архивные (серые), восстановить, архивировать, скрыть; каждое изменение сохранено
+        // (сохраненное читается, когда окно снова доступно: сброс кэша во время сохранения теряет опасности)
         var texts = new List<string>();
         using var answers = AnswerAll(texts);
         Menu(list, "Показать архивные элементы");
@@ -87,12 +88,12 @@ public class DirectoryTabTests
 
         list.SelectedIndex = 2;
         Menu(list, "Восстановить выбранные элементы");
-        PumpUntil(() => !Stored(provider, "Шумовая нагрузка").IsArchived && Find<TabControl>(form, "tab").Enabled);
+        PumpUntil(() => Find<TabControl>(form, "tab").Enabled && !Stored(provider, "Шумовая нагрузка").IsArchived);
         list.ClearSelected();
         list.SetSelected(0, true);
         list.SetSelected(2, true);
         Menu(list, "Архивировать выбранные элементы");
-        PumpUntil(() => Stored(provider, "Пыль").IsArchived && Stored(provider, "Шумовая нагрузка").IsArchived && Find<TabControl>(form, "tab").Enabled);
+        PumpUntil(() => Find<TabControl>(form, "tab").Enabled && Stored(provider, "Пыль").IsArchived && Stored(provider, "Шумовая нагрузка").IsArchived);
         Assert.Equal("Выбранные опасности перестанут отображаться в общем перечне. Продолжить?", texts.Single());
         Menu(list, "Скрыть архивные элементы");
         Assert.Equal(new[] { "Шум" }, Names());

@@ -18,7 +18,7 @@ internal class PasteWorkplaceDangerCommand : ICommand
                 return false;
             }
             DangerWrapper availableItem = _uiProvider.CopyPasteBuffer.Peek<DangerWrapper>();
-            if (availableItem == null || _uiProvider.Workplace?.Dangers.Any(o => o.Id == availableItem.Id) == true)
+            if (availableItem == null || _uiProvider.Workplace?.Dangers.Any(o => o.Id == availableItem.Id) != false)
             {
                 return false;
             }

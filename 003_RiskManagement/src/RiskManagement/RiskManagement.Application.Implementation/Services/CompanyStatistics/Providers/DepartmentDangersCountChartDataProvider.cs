@@ -27,7 +27,7 @@ internal class DepartmentDangersCountChartDataProvider : ICompanyChartDataProvid
         ChartData data = await ProvideAsync(company);
         return new ChartData
         {
-            Series = data.Series.Where(o => specification.IsSatisfiedBy(company.Departments.First(p => p.Name == o.Name))).ToArray()
+            Series = data.Series.Where((o, i) => specification.IsSatisfiedBy(company.Departments[i])).ToArray()
         };
     }
 }

@@ -274,7 +274,12 @@ public class CompanyTabTests
         Assert.Null(Stored(provider, "ООО Лютик"));
 
         Type(form, "companyShortName", "ЛТК");
+        // после сохранения подсказки наполняются заново, в потоке UI
+        var changedOffTheUiThread = new List<bool>();
+        Find<TextBox>(form, "companySearch").AutoCompleteCustomSource.CollectionChanged += (_, _) => changedOffTheUiThread.Add(form.InvokeRequired);
+        Find<SimpleAutocompleteTextBox>(form, "workplaceDangerSelector").AutocompleteItems.CollectionChanged += (_, _) => changedOffTheUiThread.Add(form.InvokeRequired);
         Save(form, texts);
+        Assert.Equal(new[] { false }, changedOffTheUiThread.Distinct());
         var stored = Stored(provider, "ООО Лютик");
         Assert.Equal(
             new[] { "ООО Лютик", "ЛТК" }.Concat(requisites.Skip(2).Select(o => o + " Лютика")),
@@ -627,6 +632,22 @@ public class CompanyTabTests
         Assert.Equal(new[] { "Сидоров С.С.", "Петров П.П." }, first.OrderedMembers.Select(o => o.Employee.Name));
         Assert.Equal(("Новая комиссия", true), (stored.Commissions.OrderBy(o => o.Id).Last().Name, stored.Commissions.OrderBy(o => o.Id).Last().Active));
 
+        // отметить активной - изменение: OK доступна, сохраняется
+        var okEnabled = false;
+        using (Dialogs.OnForm<CommissionManager>(manager =>
+               {
+                   Find<ListBox>(manager, "commissions").SelectedIndex = 0;
+                   Find<Button>(manager, "markCommissionActive").PerformClick();
+                   okEnabled = Find<Button>(manager, "ok").Enabled;
+                   manager.DialogResult = DialogResult.OK;
+               }))
+        {
+            Find<Button>(form, "manageCommissions").PerformClick();
+        }
+        Assert.True(okEnabled);
+        Save(form, texts);
+        Assert.True(Stored(provider, "ООО Ромашка").Commissions.OrderBy(o => o.Id).First().Active);
+
         Select(tree, "ООО Ромашка");
         using (Dialogs.OnForm<CommissionManager>(manager =>
                {
@@ -721,13 +742,15 @@ public class CompanyTabTests
         var texts = new List<string>();
         using var answers = Answer(texts, "Yes", "OK");
         var hook = provider.GetRequiredService<GlobalKeyboardHook>();
+        void Send(int msg, int code)
+        {
+            var message = Message.Create(IntPtr.Zero, msg, (IntPtr)code, IntPtr.Zero);
+            hook.PreFilterMessage(ref message);
+        }
         void Press(params int[] keys)
         {
             foreach (var (msg, code) in keys.Select(o => (0x100, o)).Concat(Enumerable.Reverse(keys).Select(o => (0x101, o))))
-            {
-                var message = Message.Create(IntPtr.Zero, msg, (IntPtr)code, IntPtr.Zero);
-                hook.PreFilterMessage(ref message);
-            }
+                Send(msg, code);
         }
         void Ctrl(TreeNode node, char key)
         {
@@ -749,8 +772,15 @@ public class CompanyTabTests
         Ctrl(Node(tree, "ЗАО Василёк", "Цех 2", "Сварщик"), 'C');
         Ctrl(Node(tree, "ООО Ромашка", "Цех 1"), 'V');
         Store();
-        Ctrl(Node(tree, "ООО Ромашка", "Цех 1", "Токарь", "Шум"), 'C');
-        Ctrl(Node(tree, "ООО Ромашка", "Цех 1", "Фрезеровщик", "Пыль"), 'C');
+        // Ctrl зажат, C нажата дважды: копируются обе опасности
+        Send(0x100, 17);
+        foreach (var danger in new[] { Node(tree, "ООО Ромашка", "Цех 1", "Токарь", "Шум"), Node(tree, "ООО Ромашка", "Цех 1", "Фрезеровщик", "Пыль") })
+        {
+            tree.SelectedNode = danger;
+            Send(0x100, 'C');
+            Send(0x101, 'C');
+        }
+        Send(0x101, 17);
         using (Dialogs.OnForm<BufferForm>(CheckAllAndOk))
         {
             tree.SelectedNode = Node(tree, "ЗАО Василёк", "Цех 2", "Маляр");

@@ -2,7 +2,9 @@ using System.Drawing;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using AutoMapper;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using RiskManagement.DataAccess.Interfaces;
 using RiskManagement.DataAccess.Interfaces.Repositories;
 using RiskManagement.DesktopUI;
 using RiskManagement.DesktopUI.Controls;
@@ -122,6 +124,15 @@ public class DirectoryTabTests
         drop.PerformClick();
         Assert.Equal((null, "", false), (form.GlobalProfStandardCode, global.Text, drop.Enabled));
         Assert.NotEqual(Color.LightSeaGreen.ToArgb(), Draw(list, 1));
+
+        // сохранение не удалось: ошибка показана, окно снова доступно
+        using (var context = (DbContext)provider.GetRequiredService<IAppDbContextFactory>().Create())
+            context.Database.ExecuteSqlRaw("CREATE TRIGGER fail BEFORE UPDATE ON Dangers BEGIN SELECT RAISE(ABORT, 'fail'); END");
+        list.ClearSelected();
+        list.SetSelected(0, true);
+        Menu(list, "Восстановить выбранные элементы");
+        PumpUntil(() => Find<TabControl>(form, "tab").Enabled && texts.Count == 3);
+        Assert.Equal("Произошла ошибка сохранения данных", texts[2]);
     });
 
     [Fact]
@@ -193,10 +204,10 @@ public class DirectoryTabTests
         Assert.Equal(("Пресс 2", "Участок 2"), (danger.DangerSources.Single().Value, danger.EstimateObjects.Single().Value));
         Assert.Equal(("Наушники 2", "Ежемесячно", "Мастер"), (danger.Measures.Single().Value, danger.Measures.Single().Periodicity, danger.Measures.Single().Responsible));
         Assert.Equal(("Удар 2", "Пресс 2"), (danger.DangerFactors.Single().Value, danger.DangerFactors.Single().DangerSources.Single().Value));
-        // список и подсказки обновлены
+        // список и подсказки обновлены (подсказки - в фоне, после сохранения)
         Assert.Contains("Вибрация общая", list.Items.Cast<Danger>().Select(o => o.Name));
-        Assert.Contains("Вибрация общая: Физические", Find<SimpleAutocompleteTextBox>(form, "workplaceDangerSelector").GetSuggestions("Вибрация"));
-        Assert.Contains("Еженедельно 2", Find<SimpleAutocompleteTextBox>(Find<DirectoryItemGroup>(form, "dangerFrequencyInput"), "input").GetSuggestions("Еженед"));
+        PumpUntil(() => Find<SimpleAutocompleteTextBox>(form, "workplaceDangerSelector").GetSuggestions("Вибрация").Contains("Вибрация общая: Физические")
+                        && Find<SimpleAutocompleteTextBox>(Find<DirectoryItemGroup>(form, "dangerFrequencyInput"), "input").GetSuggestions("Еженед").Contains("Еженедельно 2"));
 
         // пустое наименование отмечено и не сохраняется
         Edit(name, "");

@@ -25,13 +25,13 @@ namespace RiskManagement.DesktopUI
 
         public ProfStandardCode AssignDangersBySample(ISimpleDirectoryRepository<ProfStandardCode> repository, ProfStandardCode globalProfStandardCode)
         {
-            var form = new AssignDangersBySampleForm(repository, globalProfStandardCode);
+            using var form = new AssignDangersBySampleForm(repository, globalProfStandardCode);
             return form.ShowDialog() == DialogResult.OK ? form.ProfStandard : null;
         }
 
         public ProfStandardCode CreateProfStandardBySample(IExtendedDirectoryRepository<ProfStandardCode> repository)
         {
-            var form = new CreateProfStandardBySample(repository);
+            using var form = new CreateProfStandardBySample(repository);
             return form.ShowDialog() == DialogResult.OK && form.ProfStandard is not null ? form.ProfStandard : null;
         }
 
@@ -42,7 +42,7 @@ namespace RiskManagement.DesktopUI
         public IReadOnlyCollection<MeasureWrapper> MeasureParametersBatchAssign(
             IReadOnlyCollection<MeasureWrapper> uniqueMeasures, Func<IReadOnlyCollection<MeasureWrapper>, Task> handleApply)
         {
-            var form = new MeasureParametersBatchAssignForm(this, this, uniqueMeasures, handleApply);
+            using var form = new MeasureParametersBatchAssignForm(this, this, uniqueMeasures, handleApply);
             form.ShowDialog();
             return form.Measures;
         }
@@ -50,13 +50,13 @@ namespace RiskManagement.DesktopUI
         public IReadOnlyCollection<Danger> DangersBatchAssign(
             ISearchableRepository<Danger> dangerRepository, IExtendedDirectoryRepository<ProfStandardCode> profStandardRepository)
         {
-            var form = new DangersBatchAssignForm(dangerRepository, profStandardRepository);
+            using var form = new DangersBatchAssignForm(dangerRepository, profStandardRepository);
             return form.ShowDialog() == DialogResult.OK && form.Dangers.Any() ? form.Dangers : Array.Empty<Danger>();
         }
 
         public IReadOnlyCollection<ProfStandardCode> DangersBatchUnlink(IExtendedDirectoryRepository<ProfStandardCode> profStandardRepository)
         {
-            var form = new DangersBatchUnlinkForm(profStandardRepository);
+            using var form = new DangersBatchUnlinkForm(profStandardRepository);
             return form.ShowDialog() == DialogResult.OK && form.ProfStandards.Any() ? form.ProfStandards : Array.Empty<ProfStandardCode>();
         }
 

@@ -249,15 +249,23 @@ namespace RiskManagement.DesktopUI
 
             SetBusy(true);
 
-            await Task.Run(async () =>
+            try
             {
-                foreach (var danger in dangers)
+                await Task.Run(async () =>
                 {
-                    danger.IsArchived = false;
+                    foreach (var danger in dangers)
+                    {
+                        danger.IsArchived = false;
 
-                    await _dangerRepository.SaveAsync(danger);
-                }
-            });
+                        await _dangerRepository.SaveAsync(danger);
+                    }
+                });
+            }
+            catch (Exception exception)
+            {
+                _logger.LogError(exception, "Exception while restoring dangers");
+                MessageBoxHelper.Error("Произошла ошибка сохранения данных");
+            }
 
             FilterDangers();
             SetBusy(false);
@@ -281,15 +289,23 @@ namespace RiskManagement.DesktopUI
 
             SetBusy(true);
 
-            await Task.Run(async () =>
+            try
             {
-                foreach (var danger in dangers)
+                await Task.Run(async () =>
                 {
-                    danger.IsArchived = true;
+                    foreach (var danger in dangers)
+                    {
+                        danger.IsArchived = true;
 
-                    await _dangerRepository.SaveAsync(danger);
-                }
-            });
+                        await _dangerRepository.SaveAsync(danger);
+                    }
+                });
+            }
+            catch (Exception exception)
+            {
+                _logger.LogError(exception, "Exception while archiving dangers");
+                MessageBoxHelper.Error("Произошла ошибка сохранения данных");
+            }
 
             FilterDangers();
             SetBusy(false);

@@ -372,17 +372,20 @@ namespace RiskManagement.DesktopUI
 
             return Task.Run(() =>
             {
-                _dangersAutoCompleteSource.AddRange(_dangerRepository.GetAll(o => !o.IsArchived)
+                // подсказки привязаны к полям ввода: наполняются в потоке UI
+                void AddRange(AutoCompleteStringCollection source, string[] values) => Invoke(new Action(() => source.AddRange(values)));
+
+                AddRange(_dangersAutoCompleteSource, _dangerRepository.GetAll(o => !o.IsArchived)
                                                                             .Select(o => $"{o}")
                                                                             .ToArray());
-                _profStandardCodesAutoCompleteSource.AddRange(_profStandardRepository.GetValues().ToArray());
-                _dangerFactorsAutoCompleteSource.AddRange(_dangerFactorRepository.GetValues().ToArray());
-                _dangerSourcesAutoCompleteSource.AddRange(_dangerSourceRepository.GetValues().ToArray());
-                _consequencesAutoCompleteSource.AddRange(_consequenceRepository.GetValues().ToArray());
-                _exposuresAutoCompleteSource.AddRange(_exposureRepository.GetValues().ToArray());
-                _frequenciesAutoCompleteSource.AddRange(_frequencyRepository.GetValues().ToArray());
-                _estimateObjectsAutoCompleteSource.AddRange(_estimateObjectRepository.GetValues().ToArray());
-                _measuresAutoCompleteSource.AddRange(_measureRepository.GetValues().ToArray());
+                AddRange(_profStandardCodesAutoCompleteSource, _profStandardRepository.GetValues().ToArray());
+                AddRange(_dangerFactorsAutoCompleteSource, _dangerFactorRepository.GetValues().ToArray());
+                AddRange(_dangerSourcesAutoCompleteSource, _dangerSourceRepository.GetValues().ToArray());
+                AddRange(_consequencesAutoCompleteSource, _consequenceRepository.GetValues().ToArray());
+                AddRange(_exposuresAutoCompleteSource, _exposureRepository.GetValues().ToArray());
+                AddRange(_frequenciesAutoCompleteSource, _frequencyRepository.GetValues().ToArray());
+                AddRange(_estimateObjectsAutoCompleteSource, _estimateObjectRepository.GetValues().ToArray());
+                AddRange(_measuresAutoCompleteSource, _measureRepository.GetValues().ToArray());
             });
         }
 
@@ -396,25 +399,25 @@ namespace RiskManagement.DesktopUI
 
         public string BrowseDirectory()
         {
-            var folderBrowser = new FolderBrowserDialog();
+            using var folderBrowser = new FolderBrowserDialog();
             return folderBrowser.ShowDialog() != DialogResult.OK ? string.Empty : folderBrowser.SelectedPath;
         }
 
         public IReportProvider SelectReportProvider(IReportingManager reportingManager, IWritableOptions<SessionOptions> sessionOptions)
         {
-            var frm = new ReportProviderSelectionForm(reportingManager.ReportProviders, sessionOptions);
+            using var frm = new ReportProviderSelectionForm(reportingManager.ReportProviders, sessionOptions);
             return frm.ShowDialog() != DialogResult.OK ? null : frm.Provider;
         }
 
         public IReadOnlyDictionary<string, object> GetReportExternalData(IWritableOptions<SessionOptions> sessionOptions)
         {
-            var frm = new global::DesktopUI.Dialogs.Reporting.ReportExternalDataInputForm(sessionOptions);
+            using var frm = new global::DesktopUI.Dialogs.Reporting.ReportExternalDataInputForm(sessionOptions);
             return frm.ShowDialog() != DialogResult.OK ? null : frm.Data;
         }
 
         public IReadOnlyCollection<T> SelectBufferedItems<T>(IReadOnlyCollection<T> source, Func<object, T> selector) where T : class
         {
-            var frm = new BufferForm(source, () => CopyPasteBuffer.Clear());
+            using var frm = new BufferForm(source, () => CopyPasteBuffer.Clear());
             return frm.ShowDialog() != DialogResult.OK || !frm.CheckedItems.Any() ? Array.Empty<T>() : frm.CheckedItems.Select(selector).ToArray();
         }
     }

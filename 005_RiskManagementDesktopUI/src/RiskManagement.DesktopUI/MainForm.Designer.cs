@@ -1146,7 +1146,7 @@ public partial class MainForm
         checkWorkplaceDangers.Name = "checkWorkplaceDangers";
         checkWorkplaceDangers.Size = new Size(15, 14);
         checkWorkplaceDangers.TabIndex = 0;
-        checkWorkplaceDangers.ThreeState = true;
+        checkWorkplaceDangers.ThreeState = false;
         toolTip.SetToolTip(checkWorkplaceDangers, "Отметить все опасности");
         checkWorkplaceDangers.UseVisualStyleBackColor = true;
         // 

@@ -244,9 +244,12 @@ namespace RiskManagement.DesktopUI
             return Task.Run(() =>
             {
                 var names = _companyRepository.GetAll();
-                _companiesAutoCompleteSource.Clear();
-                _companiesAutoCompleteSource.AddRange(names.Select(o => o.Name).ToArray());
-                _companiesAutoCompleteSource.AddRange(names.Select(o => o.ShortName).ToArray());
+                Invoke(new Action(() =>
+                {
+                    _companiesAutoCompleteSource.Clear();
+                    _companiesAutoCompleteSource.AddRange(names.Select(o => o.Name).ToArray());
+                    _companiesAutoCompleteSource.AddRange(names.Select(o => o.ShortName).ToArray());
+                }));
             });
         }
 
@@ -539,13 +542,14 @@ namespace RiskManagement.DesktopUI
 
         private void showStatistics_Click(object sender, EventArgs e)
         {
-            new CompanyChartsForm(_chartDataProviderFactory, Company).ShowDialog();
+            using var form = new CompanyChartsForm(_chartDataProviderFactory, Company);
+            form.ShowDialog();
         }
 
         private void manageCommissions_Click(object sender, EventArgs e)
         {
             bool hasChanges = false;
-            var form = new CommissionManager(Company, () =>
+            using var form = new CommissionManager(Company, () =>
             {
                 hasChanges = true;
                 SetDirty();

@@ -98,6 +98,7 @@ namespace RiskManagement.DesktopUI
             };
 
             workplaceDangers.MouseUp += (_, _) => RefreshMassCheckBox(workplaceDangers, checkWorkplaceDangers);
+            workplaceDangers.KeyUp += (_, _) => RefreshMassCheckBox(workplaceDangers, checkWorkplaceDangers);
 
             checkWorkplaceDangers.CheckedChanged += (_, _) =>
             {

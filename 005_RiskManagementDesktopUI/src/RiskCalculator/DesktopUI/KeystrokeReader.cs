@@ -105,7 +105,8 @@ namespace RiskManagement.DesktopUI {
                     }
 
                     if (!combinationMismatch) {
-                        _registeredInput.Clear();
+                        // модификаторы еще зажаты: повторное нажатие клавиши снова дает комбинацию
+                        _registeredInput.RemoveAll(o => o.keyCode == currentInput.keyCode);
                         item.Action?.Invoke();
                         return;
                     }

@@ -51,7 +51,7 @@ public class ReportProviderSelectionForm : Form
         if (!string.IsNullOrWhiteSpace(previouslySelectedProviderGuidStr))
         {
             var previouslySelectedProviderGuid = Guid.Parse(previouslySelectedProviderGuidStr);
-            var oviousSelectedProvider = wrappers.FirstOrDefault(o => o.Provider.Id.Equals(previouslySelectedProviderGuid));
+            var oviousSelectedProvider = wrappers.FirstOrDefault(o => o.Provider.Id.Equals(previouslySelectedProviderGuid)) ?? wrappers[0];
 
             if (oviousSelectedProvider != null)
             {

@@ -57,6 +57,7 @@ public class DangersBatchUnlinkForm : Form
         }
 
         profStandards.MouseUp += (_, _) => { RefreshMassCheckBox(profStandards, checkProfstandards, profStandardSelectionIndicatorLabel); };
+        profStandards.KeyUp += (_, _) => { RefreshMassCheckBox(profStandards, checkProfstandards, profStandardSelectionIndicatorLabel); };
         checkProfstandards.CheckedChanged += (_, _) =>
         {
             RefreshMassListBox(checkProfstandards, profStandards, profStandardSelectionIndicatorLabel);
@@ -262,7 +263,7 @@ public class DangersBatchUnlinkForm : Form
         checkProfstandards.Name = "checkProfstandards";
         checkProfstandards.Size = new Size(15, 14);
         checkProfstandards.TabIndex = 5;
-        checkProfstandards.ThreeState = true;
+        checkProfstandards.ThreeState = false;
         checkProfstandards.UseVisualStyleBackColor = true;
         // 
         // profStandards

@@ -208,7 +208,7 @@ public class CreateProfStandardBySample : Form
         checkDangers.Name = "checkDangers";
         checkDangers.TabIndex = 0;
         checkDangers.Text = "Выбрать все";
-        checkDangers.ThreeState = true;
+        checkDangers.ThreeState = false;
         checkDangers.UseVisualStyleBackColor = true;
         // 
         // dangers

@@ -212,7 +212,7 @@ public class DangersBatchAssignForm : Form
         checkProfStandards.Name = "checkProfStandards";
         checkProfStandards.TabIndex = 1;
         checkProfStandards.Text = "Выбрать все";
-        checkProfStandards.ThreeState = true;
+        checkProfStandards.ThreeState = false;
         checkProfStandards.UseVisualStyleBackColor = true;
         // 
         // profStandards
@@ -257,7 +257,7 @@ public class DangersBatchAssignForm : Form
         checkDangers.Name = "checkDangers";
         checkDangers.TabIndex = 1;
         checkDangers.Text = "Выбрать все";
-        checkDangers.ThreeState = true;
+        checkDangers.ThreeState = false;
         checkDangers.UseVisualStyleBackColor = true;
         // 
         // dangers

@@ -203,7 +203,7 @@ public class MeasureParametersBatchAssignForm : Form
         checkMeasures.Name = "checkMeasures";
         checkMeasures.TabIndex = 0;
         checkMeasures.Text = "Выбрать все";
-        checkMeasures.ThreeState = true;
+        checkMeasures.ThreeState = false;
         checkMeasures.UseVisualStyleBackColor = true;
         // 
         // measures

@@ -73,6 +73,11 @@ public class AssignDangersBySampleForm : Form
 
             _sourceProfStandard = _profStandardRepository.Get(code.Value.value);
             FillSourceDangers(_sourceProfStandard.Dangers.ToArray());
+            if (ProfStandard != null)
+            {
+                // отмеченные опасности прежнего образца больше не переносятся
+                FillTargetDangers();
+            }
 
             UpdateInputAvailability();
         };
@@ -333,7 +338,7 @@ public class AssignDangersBySampleForm : Form
         checkSourceDangers.Name = "checkSourceDangers";
         checkSourceDangers.Size = new Size(15, 14);
         checkSourceDangers.TabIndex = 5;
-        checkSourceDangers.ThreeState = true;
+        checkSourceDangers.ThreeState = false;
         checkSourceDangers.UseVisualStyleBackColor = true;
         // 
         // groupBox2

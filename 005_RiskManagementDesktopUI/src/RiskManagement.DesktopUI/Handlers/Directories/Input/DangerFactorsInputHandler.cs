@@ -65,7 +65,7 @@ namespace RiskManagement.DesktopUI.Handlers.Directories
             var directoryItem = _directoryRepository.Get(e);
             if (directoryItem is null)
             {
-                var form = new DangerFactorForm();
+                using var form = new DangerFactorForm();
 
                 var directoryItemNew = new DangerFactor { Value = e };
                 form.SetItem(directoryItemNew, Danger.DangerSources.ToArray());
@@ -94,7 +94,7 @@ namespace RiskManagement.DesktopUI.Handlers.Directories
         protected override void Input_OnEdit(object sender, EventArgs e)
         {
             var directoryItem = _input.SelectedItem as DangerFactor;
-            var form = new DangerFactorForm();
+            using var form = new DangerFactorForm();
 
             form.SetItem(directoryItem, Danger.DangerSources.ToArray());
             form.ShowDialog();

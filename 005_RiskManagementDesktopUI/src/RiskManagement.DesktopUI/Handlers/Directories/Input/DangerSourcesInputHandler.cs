@@ -65,7 +65,7 @@ namespace RiskManagement.DesktopUI.Handlers.Directories
             var directoryItem = _directoryRepository.Get(e);
             if (directoryItem is null)
             {
-                var form = new SimpleDirectoryItemForm();
+                using var form = new SimpleDirectoryItemForm();
 
                 form.SetItem(new DangerSource { Value = e });
                 form.ShowDialog();
@@ -93,7 +93,7 @@ namespace RiskManagement.DesktopUI.Handlers.Directories
         protected override void Input_OnEdit(object sender, EventArgs e)
         {
             var directoryItem = _input.SelectedItem as DangerSource;
-            var form = new SimpleDirectoryItemForm();
+            using var form = new SimpleDirectoryItemForm();
 
             form.SetItem(directoryItem);
             form.ShowDialog();

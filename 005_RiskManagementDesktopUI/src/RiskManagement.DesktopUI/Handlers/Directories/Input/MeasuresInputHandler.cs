@@ -44,7 +44,7 @@ internal class MeasuresInputHandler : ADirectoryInputHandler<Danger, Measure>
         var directoryItem = _directoryRepository.Get(e);
         if (directoryItem is null)
         {
-            var form = CreateForm();
+            using var form = CreateForm();
 
             form.SetItem(new Measure { Value = e });
             form.ShowDialog();
@@ -67,7 +67,7 @@ internal class MeasuresInputHandler : ADirectoryInputHandler<Danger, Measure>
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
         var directoryItem = _input.SelectedItem as Measure;
-        var form = CreateForm();
+        using var form = CreateForm();
 
         form.SetItem(directoryItem);
         form.ShowDialog();

@@ -60,7 +60,7 @@ internal class ProfStandardCodeInputHandler : ADirectoryInputHandler<Danger, Pro
         var directoryItem = _directoryRepository.Get(code);
         if (directoryItem is null)
         {
-            var form = new ProfStandardCodeForm();
+            using var form = new ProfStandardCodeForm();
 
             form.SetItem(new ProfStandardCode { Value = code, Description = parsed?.alias });
             form.ShowDialog();
@@ -88,7 +88,7 @@ internal class ProfStandardCodeInputHandler : ADirectoryInputHandler<Danger, Pro
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
         var directoryItem = _input.SelectedItem as ProfStandardCode;
-        var form = new ProfStandardCodeForm();
+        using var form = new ProfStandardCodeForm();
 
         form.SetItem(directoryItem);
         form.ShowDialog();

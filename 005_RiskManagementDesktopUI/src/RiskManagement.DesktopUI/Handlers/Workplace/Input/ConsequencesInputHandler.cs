@@ -58,7 +58,7 @@ internal class ConsequencesInputHandler : ADirectoryInputHandler<DangerWrapper, 
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
         var directoryItemWrapper = (ConsequenceWrapper)_input.SelectedItem;
-        var form = new FactorDirectoryItemForm();
+        using var form = new FactorDirectoryItemForm();
 
         form.SetItem(_mapper.Map<Consequence>(directoryItemWrapper));
         form.ShowDialog();

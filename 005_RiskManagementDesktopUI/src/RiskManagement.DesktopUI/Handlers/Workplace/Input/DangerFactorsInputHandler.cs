@@ -58,7 +58,7 @@ internal class DangerFactorsInputHandler : ADirectoryInputHandler<DangerWrapper,
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
         var directoryItemWrapper = (DangerFactorWrapper)_input.SelectedItem;
-        var form = new DangerFactorForm();
+        using var form = new DangerFactorForm();
 
         form.SetItem(_mapper.Map<DangerFactor>(directoryItemWrapper), _mapper.Map<DangerSource[]>(Danger.DangerSources));
         form.ShowDialog();

@@ -58,7 +58,7 @@ internal class DangerSourcesInputHandler : ADirectoryInputHandler<DangerWrapper,
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
         var directoryItemWrapper = (DangerSourceWrapper)_input.SelectedItem;
-        var form = new SimpleDirectoryItemForm();
+        using var form = new SimpleDirectoryItemForm();
 
         form.SetItem(_mapper.Map<DangerSource>(directoryItemWrapper));
         form.ShowDialog();

@@ -58,7 +58,7 @@ internal class EstimateObjectsInputHandler : ADirectoryInputHandler<DangerWrappe
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
         var directoryItemWrapper = (EstimateObjectWrapper)_input.SelectedItem;
-        var form = new SimpleDirectoryItemForm();
+        using var form = new SimpleDirectoryItemForm();
 
         form.SetItem(_mapper.Map<EstimateObject>(directoryItemWrapper));
         form.ShowDialog();

@@ -58,7 +58,7 @@ internal class ExposureInputHandler : ADirectoryInputHandler<DangerWrapper, Expo
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
         var directoryItemWrapper = (ExposureWrapper)_input.SelectedItem;
-        var form = new FactorDirectoryItemForm();
+        using var form = new FactorDirectoryItemForm();
 
         form.SetItem(_mapper.Map<Exposure>(directoryItemWrapper));
         form.ShowDialog();

@@ -58,7 +58,7 @@ internal class FrequencyInputHandler : ADirectoryInputHandler<DangerWrapper, Fre
     protected override void Input_OnEdit(object sender, EventArgs e)
     {
         var directoryItemWrapper = (FrequencyWrapper)_input.SelectedItem;
-        var form = new FactorDirectoryItemForm();
+        using var form = new FactorDirectoryItemForm();
 
         form.SetItem(_mapper.Map<Frequency>(directoryItemWrapper));
         form.ShowDialog();

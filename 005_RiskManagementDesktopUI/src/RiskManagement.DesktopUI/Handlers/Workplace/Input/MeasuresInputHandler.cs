@@ -102,7 +102,7 @@ namespace RiskManagement.DesktopUI.Handlers.Workplace
         {
             var measure = (MeasureWrapper)_input.SelectedItem;
 
-            var form = new MeasureForm(
+            using var form = new MeasureForm(
                 _uiProvider.Company?.GetPeriodicities(Constants.Measures.Periodicities) ?? Array.Empty<string>(),
                 _uiProvider.Company?.GetPeriodicities(Constants.Measures.Responsibles) ?? Array.Empty<string>());
 

@@ -75,7 +75,9 @@ namespace RiskManagement.DesktopUI.Dialogs.Tools.Company {
 
     private void ShowCommission(Entities.Company.Commission commission) {
       _commission = commission;
+      commissionName.TextChanged -= commissionName_TextChanged;
       commissionName.Text = _commission.Name;
+      commissionName.TextChanged += commissionName_TextChanged;
       chairman.Text = _commission.Chairman?.Name;
       FillCommissionMembers();
     }
@@ -110,6 +112,7 @@ namespace RiskManagement.DesktopUI.Dialogs.Tools.Company {
       }
       commission.Active = true;
       FillCommissions();
+      _changeHandler();
     }
 
     private void setCommissionChairman_Click(object sender, EventArgs e) {
@@ -128,7 +131,7 @@ namespace RiskManagement.DesktopUI.Dialogs.Tools.Company {
       _commission.Members.Add(new() {
         Commission = _commission,
         Employee = (Employee)availableEmployees.SelectedItem,
-        OrderNumber = _commission.Members.Count + 1
+        OrderNumber = _commission.Members.Select(o => o.OrderNumber).DefaultIfEmpty().Max() + 1
       });
       FillCommissionMembers();
       _changeHandler();
@@ -205,7 +208,7 @@ namespace RiskManagement.DesktopUI.Dialogs.Tools.Company {
     }
 
     private void createEmployee_Click(object sender, EventArgs e) {
-      var form = new EmployeeForm();
+      using var form = new EmployeeForm();
       if (form.ShowDialog() == DialogResult.OK) {
         _company.Employees.Add(form.Employee);
         FillEmployees();

@@ -35,6 +35,24 @@ public class EstimatorTests
     }
 
     [Fact]
+    public void Equal_wrappers_hash_alike_so_measures_merge()
+    {
+        object[][] pairs =
+        {
+            new object[] { new MeasureWrapper { Id = 1, Value = "СИЗ" }, new MeasureWrapper { Value = "СИЗ" } },
+            new object[] { new ConsequenceWrapper { Id = 1, Value = "т", Factor = 2 }, new ConsequenceWrapper { Value = "т" } },
+            new object[] { new ExposureWrapper { Id = 1, Value = "п", Factor = 2 }, new ExposureWrapper { Value = "п" } },
+            new object[] { new FrequencyWrapper { Id = 1, Value = "ч", Factor = 2 }, new FrequencyWrapper { Value = "ч" } },
+            new object[] { new DangerFactorWrapper { Id = 1, Value = "ф" }, new DangerFactorWrapper { Value = "ф" } },
+            new object[] { new DangerSourceWrapper { Id = 1, Value = "и" }, new DangerSourceWrapper { Value = "и" } },
+            new object[] { new EstimateObjectWrapper { Id = 1, Value = "о" }, new EstimateObjectWrapper { Value = "о" } },
+            new object[] { new ProfStandardCodeWrapper { Id = 1, Value = "01", Description = "д" }, new ProfStandardCodeWrapper { Value = "01" } },
+            new object[] { new DangerWrapper { Id = 1, Name = "Шум", Category = "к" }, new DangerWrapper { Id = 1, Name = "Шум 2" } },
+        };
+        Assert.All(pairs, o => Assert.Single(o.Distinct()));
+    }
+
+    [Fact]
     public void Refuses_without_dangers_or_employee_count()
     {
         var noDangers = Company(Department(1, Workplace(1, 2)));

@@ -22,5 +22,5 @@ public class ConsequenceWrapper : IDirectoryItem
         return model.Value == Value;
     }
 
-    public override int GetHashCode() => System.HashCode.Combine(Id, Value, Factor);
+    public override int GetHashCode() => System.HashCode.Combine(Value);
 }

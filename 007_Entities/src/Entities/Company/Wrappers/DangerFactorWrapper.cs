@@ -22,7 +22,7 @@ public class DangerFactorWrapper : IDirectoryItem
         return model.Value == Value;
     }
 
-    public override int GetHashCode() => System.HashCode.Combine(Id, Value);
+    public override int GetHashCode() => System.HashCode.Combine(Value);
 
     public List<DangerSourceWrapper> DangerSources { get; set; } = new List<DangerSourceWrapper>();
 }

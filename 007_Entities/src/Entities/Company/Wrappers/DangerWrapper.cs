@@ -39,5 +39,5 @@ public class DangerWrapper : IDirectoryItem
         return model.Id == Id;
     }
 
-    public override int GetHashCode() => System.HashCode.Combine(Id, Name, Category);
+    public override int GetHashCode() => System.HashCode.Combine(Id);
 }

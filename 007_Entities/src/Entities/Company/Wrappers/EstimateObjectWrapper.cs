@@ -20,5 +20,5 @@ public class EstimateObjectWrapper : IDirectoryItem
         return model.Value == Value;
     }
 
-    public override int GetHashCode() => System.HashCode.Combine(Id, Value);
+    public override int GetHashCode() => System.HashCode.Combine(Value);
 }

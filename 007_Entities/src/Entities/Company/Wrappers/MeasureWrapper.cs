@@ -23,5 +23,5 @@ public class MeasureWrapper : IDirectoryItem
         return model.Value == Value;
     }
 
-    public override int GetHashCode() => System.HashCode.Combine(Id, Value);
+    public override int GetHashCode() => System.HashCode.Combine(Value);
 }

@@ -22,5 +22,5 @@ public class ProfStandardCodeWrapper : IDirectoryItem
         return model.Value == Value;
     }
 
-    public override int GetHashCode() => System.HashCode.Combine(Id, Value, Description);
+    public override int GetHashCode() => System.HashCode.Combine(Value);
 }

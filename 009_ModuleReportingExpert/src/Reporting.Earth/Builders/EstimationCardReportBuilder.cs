@@ -112,9 +112,9 @@ internal class EstimationCardReportBuilder : IReportBuilder
             {
                 var department = company.Departments.First(o => o.Workplaces.Any(p => p.Id == workplace.Id));
 
-                var overallConsequencesValue = workplace.Dangers.Where(o => o.Consequences.Any()).Select(o => o.Consequences.First().Factor).Average();
-                var overallExposureValue = workplace.Dangers.Where(o => o.Exposures.Any()).Select(o => o.Exposures.First().Factor).Average();
-                var overallFrequencyValue = workplace.Dangers.Where(o => o.Frequencies.Any()).Select(o => o.Frequencies.First().Factor).Average();
+                var overallConsequencesValue = workplace.Dangers.Where(o => o.Consequences.Any()).Select(o => o.Consequences.First().Factor).DefaultIfEmpty().Average();
+                var overallExposureValue = workplace.Dangers.Where(o => o.Exposures.Any()).Select(o => o.Exposures.First().Factor).DefaultIfEmpty().Average();
+                var overallFrequencyValue = workplace.Dangers.Where(o => o.Frequencies.Any()).Select(o => o.Frequencies.First().Factor).DefaultIfEmpty().Average();
 
                 IEnumerable<Danger> getWorkplaceDangers(DangerWrapper o) =>
                     company.RiskEstimate.SharedDangerRiskEstimates.

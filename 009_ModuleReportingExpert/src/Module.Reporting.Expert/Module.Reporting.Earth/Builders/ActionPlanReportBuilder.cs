@@ -8,6 +8,7 @@ using RiskManagement.Reporting.Interfaces.Exceptions;
 using RiskManagement.Reporting.Interfaces.Helpers;
 using RiskManagement.Reporting.Interfaces.Model;
 using RiskManagement.Reporting.Interfaces.Model.Cards;
+using RiskManagement.Utils;
 using Report = RiskManagement.Reporting.Interfaces.Abstractions.Report;
 
 internal partial class ActionPlanReportBuilder : IReportBuilder
@@ -53,7 +54,7 @@ internal partial class ActionPlanReportBuilder : IReportBuilder
                 string fileNameSuffix = $"__подразделение_{card.Department.Name}";
 
                 string fileName = FileNameHelper.GetValidFileName($"План_мероприятий{fileNameSuffix}") + ".docx";
-                string outputFileName = Path.Combine(Path.GetTempPath(), fileName);
+                string outputFileName = Path.Combine(Path.GetTempPath(), fileName).ToUniqueName(() => res);
                 await File.WriteAllBytesAsync(outputFileName, ((MelviZo.Infrastructure.ReportGenerationService.Interfaces.Template)report).Body);
                 res.Add(outputFileName);
             }

@@ -95,6 +95,9 @@ public class CompanyTests
         Assert.Equal(changed.Id, Assert.Single(repository.Suggest("Лютик")).Id);
         Assert.Single(repository.Suggest("РМШ"));
         Assert.Empty(repository.Suggest("Василек"));
+        Assert.Empty(repository.GetAll(o => o.Name == "Василек"));
+        Assert.Empty(repository.Suggest("", o => o.Name == "Василек"));
+        Assert.Empty(repository.Suggest("Лютик", o => o.Name == "Василек"));
 
         await repository.DeleteAsync(changed);
         Assert.Empty(repository.GetAll());

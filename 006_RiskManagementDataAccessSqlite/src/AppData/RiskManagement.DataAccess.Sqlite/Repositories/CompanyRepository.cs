@@ -20,15 +20,15 @@ internal class CompanyRepository: ISearchableRepository<Company>, ICacheableRepo
     {
         using (var context = _contextFactory.Create())
         {
-            return context.Companies.BuildDeepQuery().ToArray();
+            return context.Companies.BuildDeepQuery().ToArray().Where(o => predicate?.Invoke(o) ?? true).ToArray();
         }
     }
 
-    public Task<Company> GetAsync(ulong id)
+    public async Task<Company> GetAsync(ulong id)
     {
         using (var context = _contextFactory.Create())
         {
-            return context.Companies.BuildDeepQuery().FirstOrDefaultAsync(o => o.Id == id);
+            return await context.Companies.BuildDeepQuery().FirstOrDefaultAsync(o => o.Id == id);
         }
     }
 
@@ -104,15 +104,16 @@ internal class CompanyRepository: ISearchableRepository<Company>, ICacheableRepo
     {
         if (string.IsNullOrWhiteSpace(input))
         {
-            return GetAll();
+            return GetAll(predicate);
         }
         
         using (var context = _contextFactory.Create())
         {
             return context.Companies
                 .Where(o => o.Name.Contains(input) || o.ShortName.Contains(input))
-                .Where(o => predicate == null || predicate(o))
                 .BuildDeepQuery()
+                .AsEnumerable()
+                .Where(o => predicate == null || predicate(o))
                 .ToArray();
         }
     }

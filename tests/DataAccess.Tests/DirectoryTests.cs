@@ -29,6 +29,7 @@ public class DirectoryTests
         Assert.Equal("Шум", Assert.Single(edited.Dangers).Name);
         edited.Dangers.Clear();
         edited.Dangers.Add(vibration);
+        edited.Description = "Токарь-универсал";
         await repository.SaveAsync(edited);
 
         var deep = repository.GetAllDeep();
@@ -36,8 +37,11 @@ public class DirectoryTests
             deep.Select(o => o.Value + ":" + string.Join(",", o.Dangers.Select(p => p.Name))).OrderBy(o => o));
         Assert.Equal("40.002", repository.Get(o => o.Description == "Слесарь").Value);
         Assert.Null(repository.Get(" "));
-        Assert.Equal("Токарь", (await repository.GetAsync(turner.Id)).Description);
-        Assert.Equal(new[] { "40.001: Токарь", "40.002: Слесарь" }, repository.GetValues().OrderBy(o => o));
+        Assert.Equal("Токарь-универсал", (await repository.GetAsync(turner.Id)).Description);
+        Assert.Equal("40.002", Assert.Single(repository.GetAll(o => o.Description == "Слесарь")).Value);
+        Assert.Equal("40.001", Assert.Single(repository.GetAllDeep(o => o.Dangers.Any())).Value);
+        await repository.SaveAsync(new ProfStandardCode { Value = "40.002", Description = "Слесарь" });
+        Assert.Equal(new[] { "40.001: Токарь-универсал", "40.002: Слесарь" }, repository.GetValues().OrderBy(o => o));
         dangers.Invalidate();
         Assert.Equal("40.001", Assert.Single(dangers.Suggest("Вибрация").Single().ProfStandardCodes).Value);
     }

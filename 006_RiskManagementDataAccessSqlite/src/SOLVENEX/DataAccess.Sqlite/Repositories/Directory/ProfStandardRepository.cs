@@ -31,19 +31,19 @@ internal class ProfStandardRepository : IExtendedDirectoryRepository<ProfStandar
 	public IReadOnlyCollection<string> GetValues()
 	{
 		using var context = _contextFactory.Create();
-		return context.ProfStandardCodes.AsNoTracking().Select(o => o.ToString()).Distinct().ToArray();
+		return context.ProfStandardCodes.AsNoTracking().AsEnumerable().Select(o => o.ToString()).Distinct().ToArray();
 	}
 		
 	public IReadOnlyCollection<ProfStandardCode> GetAll(Predicate<ProfStandardCode> predicate = null)
 	{
 		using (var _ = _contextFactory.Create())
-			return _.ProfStandardCodes.AsNoTracking().ToArray();
+			return _.ProfStandardCodes.AsNoTracking().ToArray().Where(o => predicate?.Invoke(o) ?? true).ToArray();
 	}
 
-	public Task<ProfStandardCode> GetAsync(ulong id)
+	public async Task<ProfStandardCode> GetAsync(ulong id)
 	{
 		using (var _ = _contextFactory.Create())
-			return _.ProfStandardCodes.FindAsync(id).AsTask();
+			return await _.ProfStandardCodes.FindAsync(id).AsTask();
 	}
 
 	public async Task SaveAsync(ProfStandardCode profStandard)
@@ -82,6 +82,9 @@ internal class ProfStandardRepository : IExtendedDirectoryRepository<ProfStandar
 			// Add all dependent links to stored profStandard
 			await AddLinksAsync(context, storedProfStandard, profStandard);
 
+			storedProfStandard.Value = profStandard.Value;
+			storedProfStandard.Description = profStandard.Description;
+
 			await context.SaveChangesAsync();
 
 			await transaction.CommitAsync();
@@ -98,7 +101,7 @@ internal class ProfStandardRepository : IExtendedDirectoryRepository<ProfStandar
 	public IReadOnlyCollection<ProfStandardCode> GetAllDeep(Predicate<ProfStandardCode> predicate = null)
 	{
 		using var context = _contextFactory.Create();
-		return context.ProfStandardCodes.BuildDeepQuery().AsNoTracking().ToArray();
+		return context.ProfStandardCodes.BuildDeepQuery().AsNoTracking().ToArray().Where(o => predicate?.Invoke(o) ?? true).ToArray();
 	}
 		
 	public ProfStandardCode Get(Func<ProfStandardCode, bool> predicate)

@@ -80,6 +80,7 @@ public class DangerTests
         // кэш: опасность, сохраненная через другой экземпляр репозитория, видна только после Invalidate
         var other = provider.CreateScope().ServiceProvider.GetRequiredService<ISearchableRepository<Danger>>();
         await other.SaveAsync(new Danger { Name = "Освещенность", Category = "Физические" });
+        Assert.Equal(2, other.GetAll(o => !o.IsArchived).Count);
         Assert.Equal(2, repository.GetAll().Count);
         Assert.Empty(repository.Suggest("Освещ"));
         repository.Invalidate();

@@ -41,18 +41,18 @@ internal class DangerRepository : ISearchableRepository<Danger>
             }
         }
 
-        return GetAll();
+        return GetAll(predicate);
     }
 
-    public Task<Danger?> GetAsync(ulong id)
+    public async Task<Danger?> GetAsync(ulong id)
     {
         if(_dangersCache.Any())
         {
-            return Task.FromResult(_dangersCache.FirstOrDefault(o => o.Id == id));
+            return _dangersCache.FirstOrDefault(o => o.Id == id);
         }
 
         using var context = _contextFactory.Create();
-        return context.Dangers
+        return await context.Dangers
             .AsNoTracking()
             .BuildDeepQuery()
             .FirstOrDefaultAsync(o => o.Id == id);

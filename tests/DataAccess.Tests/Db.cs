@@ -62,10 +62,17 @@ internal static class Db
 
     private static string CreateTemplate()
     {
-        var exe = typeof(Db).Assembly.Location;
-        var directory = Path.GetDirectoryName(exe)!;
+        var directory = Path.GetDirectoryName(typeof(Db).Assembly.Location)!;
         var path = Path.Combine(directory, "risk.db");
         File.Delete(path);
+        FirstOpenOutput = FirstOpen(directory);
+        return path;
+    }
+
+    /// <summary>Первое открытие базы risk.db в папке <paramref name="directory"/> отдельным процессом (см. <see cref="Program"/>).</summary>
+    public static string[] FirstOpen(string directory)
+    {
+        var exe = typeof(Db).Assembly.Location;
         var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" \"{FirstOpenConnectionString}\"")
         {
             UseShellExecute = false,
@@ -76,10 +83,9 @@ internal static class Db
         var output = process.StandardOutput.ReadToEnd();
         var error = process.StandardError.ReadToEnd();
         process.WaitForExit();
-        FirstOpenOutput = output.Split('\n').Select(o => o.Trim())
+        return output.Split('\n').Select(o => o.Trim())
             .Where(o => o.StartsWith("factory ") || o.StartsWith("heater ")) // Mono пишет в вывод и свои предупреждения
             .Concat(process.ExitCode == 0 ? Array.Empty<string>() : new[] { error })
             .ToArray();
-        return path;
     }
 }

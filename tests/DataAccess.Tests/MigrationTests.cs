@@ -41,4 +41,19 @@ public class MigrationTests
         Assert.Equal("use_dermatological_protective_equipment,use_protective_equipment",
             Db.Scalar(path, "select group_concat(Alias) from (select Alias from Directories where Discriminator = 'Measure' order by Alias)"));
     }
+
+    [Fact]
+    public void CompanyWithoutRiskEstimateIsMigrated()
+    {
+        var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"dal-test-{Guid.NewGuid():N}")).FullName;
+        var path = Path.Combine(directory, "risk.db");
+        using (var context = new Context($"Data Source={path}", null))
+        {
+            context.GetService<IMigrator>().Migrate("20240618184037_SetMeasureAliases");
+            context.Database.ExecuteSqlRaw("insert into Companies (Name, ShortName) values ('ООО Ромашка', 'РМШ')");
+        }
+
+        Assert.Equal(new[] { "factory durable: FixDangersInStoredJsons", "factory completed" }, Db.FirstOpen(directory).Where(o => !o.StartsWith("heater ")));
+        Assert.Equal(1L, Db.Scalar(path, "select count(*) from Companies where RiskEstimate is null"));
+    }
 }

@@ -134,7 +134,7 @@ public class FixDangersInStoredJsons : Migration, IDurableDatabaseUpdate
     const string Table = "Companies";
     const string Id = "Id";
     const string ColumnName = "RiskEstimate";
-    var rows = connection.Query($"select \"{Id}\", \"{ColumnName}\" from \"{Table}\"");
+    var rows = connection.Query($"select \"{Id}\", \"{ColumnName}\" from \"{Table}\" where \"{ColumnName}\" is not null");
     foreach (var row in rows)
     {
       var id = (uint)row.Id;

@@ -27,6 +27,7 @@ namespace RiskManagement.DataAccess.Sqlite
             _dangerRepository.GetAll(); //load data to cache
 
             _contextFactory.DurableMigrationsDiscovered -= ContextFactory_DurableMigrationsDiscovered;
+            _contextFactory.MigrationCompleted -= ContextFactoryOnMigrationCompleted;
         }
 
         private void ContextFactory_DurableMigrationsDiscovered(object sender, IReadOnlyCollection<string> args)

@@ -201,6 +201,12 @@ namespace RiskManagement.DataAccess.Sqlite.Migrations
             migrationBuilder.DropTable(name: "Employees");
             migrationBuilder.DropColumn(name: "Alias", table: "Directories");
             migrationBuilder.DropColumn(name: "Type", table: "Directories");
+
+            foreach (var (table, column) in new[] { ("Companies", "Name"), ("Companies", "ShortName"), ("Dangers", "Name"), ("Dangers", "Category"), ("Departments", "Name"),
+                         ("Directories", "Value"), ("Workplaces", "Name"), ("Workplaces", "Dangers"), ("Workplaces", "Equipment") })
+            {
+                migrationBuilder.AlterColumn<string>(name: column, table: table, type: "TEXT", nullable: true, oldClrType: typeof(string), oldType: "TEXT");
+            }
         }
 
         private static void AlterToRequired(MigrationBuilder migrationBuilder, string table, params string[] columns)

@@ -101,6 +101,20 @@ public class DirectoryTabTests
         Assert.Equal(new[] { "Шум" }, Names());
         Menu(list, "Показать архивные элементы");
 
+        // сохранение не удалось: ошибка показана, в списке - сохраненное, окно снова доступно
+        void Sql(string sql)
+        {
+            using var context = (DbContext)provider.GetRequiredService<IAppDbContextFactory>().Create();
+            context.Database.ExecuteSqlRaw(sql);
+        }
+        Sql("CREATE TRIGGER fail BEFORE UPDATE ON Dangers BEGIN SELECT RAISE(ABORT, 'fail'); END");
+        list.ClearSelected();
+        list.SetSelected(0, true);
+        Menu(list, "Восстановить выбранные элементы");
+        PumpUntil(() => Find<TabControl>(form, "tab").Enabled && texts.Count == 2);
+        Assert.Equal(("Произошла ошибка сохранения данных", Color.FromArgb(180, 180, 180).ToArgb()), (texts[1], Draw(list, 0)));
+        Sql("DROP TRIGGER fail");
+
         // глобальный профстандарт: его опасности выделены; открытая опасность получает его (поле мигает), сохраняется
         var global = Find<SimpleAutocompleteTextBox>(form, "globalProfStandard");
         var drop = Find<Button>(form, "dropGlobalProfStandard");
@@ -118,21 +132,12 @@ public class DirectoryTabTests
         Assert.Equal((@"АРМ ""Безопасность""*", false), (form.Text, list.Enabled));
         PumpUntil(() => blinked);
         Find<Button>(form, "save").PerformClick();
-        PumpUntil(() => texts.Count == 2 && list.Enabled);
+        PumpUntil(() => texts.Count == 3 && list.Enabled);
         Assert.Contains("01.001", Stored(provider, "Пыль").ProfStandardCodes.Select(o => o.Value));
 
         drop.PerformClick();
         Assert.Equal((null, "", false), (form.GlobalProfStandardCode, global.Text, drop.Enabled));
         Assert.NotEqual(Color.LightSeaGreen.ToArgb(), Draw(list, 1));
-
-        // сохранение не удалось: ошибка показана, окно снова доступно
-        using (var context = (DbContext)provider.GetRequiredService<IAppDbContextFactory>().Create())
-            context.Database.ExecuteSqlRaw("CREATE TRIGGER fail BEFORE UPDATE ON Dangers BEGIN SELECT RAISE(ABORT, 'fail'); END");
-        list.ClearSelected();
-        list.SetSelected(0, true);
-        Menu(list, "Восстановить выбранные элементы");
-        PumpUntil(() => Find<TabControl>(form, "tab").Enabled && texts.Count == 3);
-        Assert.Equal("Произошла ошибка сохранения данных", texts[2]);
     });
 
     [Fact]

@@ -264,6 +264,8 @@ namespace RiskManagement.DesktopUI
             catch (Exception exception)
             {
                 _logger.LogError(exception, "Exception while restoring dangers");
+                // в списке - сохраненное состояние
+                _dangerRepository.Invalidate();
                 MessageBoxHelper.Error("Произошла ошибка сохранения данных");
             }
 
@@ -304,6 +306,8 @@ namespace RiskManagement.DesktopUI
             catch (Exception exception)
             {
                 _logger.LogError(exception, "Exception while archiving dangers");
+                // в списке - сохраненное состояние
+                _dangerRepository.Invalidate();
                 MessageBoxHelper.Error("Произошла ошибка сохранения данных");
             }
 

@@ -171,7 +171,7 @@ public class ReportGenerationServiceTests
 
         var badName = await Assert.ThrowsAsync<ReportingException>(() => CreateService().ProcessAsync(
             new Template("Отчёт", WriteTemplate(P("Поле: ", Mark("_GoBack", "[x]")))), new IReportElement[0]));
-        Assert.Contains("_GoBack", badName.InnerException!.Message);
+        Assert.Contains("_GoBack", badName.Message);
 
         var noLibreOffice = Assert.ThrowsAny<Exception>(() => new Service(new LoggerFactory(), "/nonexistent/libreoffice"));
         Assert.Contains("/nonexistent/libreoffice", noLibreOffice.Message);

@@ -118,7 +118,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
         private string ExtractElementName(string fullName)
         {
             var m = _reElementFullName.Match(fullName);
-            if (m.Groups.Count <= 1)
+            if (!m.Success)
             {
                 throw new ReportingException("Unable to parse element name: " + fullName +
                                              ". Perhaps, some prefix is missing (\"Field_*\" or alike)");

@@ -92,7 +92,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                 }
 
                 var isWinFilePrefix = Environment.OSVersion.Platform == PlatformID.Win32NT ? "/" : string.Empty;
-                var conversionHome = "file://" + isWinFilePrefix + _loConversionHome;
+                var conversionHome = "file://" + isWinFilePrefix + Uri.EscapeUriString(_loConversionHome);
                 var psi = new ProcessStartInfo
                 {
                     WorkingDirectory = _loHomePath,
@@ -100,15 +100,20 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                     Arguments = "--headless "
                                 + "\"-env:UserInstallation=" + conversionHome + "\" "
                                 + "--convert-to pdf:writer_pdf_Export "
-                                + "--outdir " + _tmpPath + " "
-                                + inputFileName,
+                                + "--outdir \"" + _tmpPath.UnifyPath() + "\" "
+                                + "\"" + inputFileName + "\"",
                     UseShellExecute = false,
                     RedirectStandardError = true,
                     RedirectStandardOutput = true,
                     CreateNoWindow = true
                 };
 
-                Process.Start(psi).WaitForExit();
+                using (var process = Process.Start(psi))
+                {
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
+                    process.WaitForExit();
+                }
 
                 for (var i = 0; i < PDF_WAIT_ITERATIONS; i++)
                 {
@@ -147,11 +152,6 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
 
             try
             {
-                if (Directory.Exists(_loConversionHome))
-                {
-                    Directory.Delete(_loConversionHome, true);
-                }
-
                 foreach (var kvp in _outputStreams)
                 {
                     if (kvp.Value.CanRead)
@@ -162,6 +162,11 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                     {
                         File.Delete(kvp.Key);
                     }
+                }
+
+                if (Directory.Exists(_loConversionHome))
+                {
+                    Directory.Delete(_loConversionHome, true);
                 }
             }
             catch

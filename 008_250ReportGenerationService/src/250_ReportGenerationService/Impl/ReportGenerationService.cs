@@ -92,7 +92,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                             errorMsg);
                 }
             }
-            catch (ReportingException unexpectedError)
+            catch (Exception unexpectedError) when (unexpectedError is not ReportingException)
             {
                 throw new ReportingException(
                     "При формировании отчёта возникла непредвиденная ошибка. Детали приведены в журнале приложения.",

@@ -18,12 +18,11 @@ internal class ImageProcessor : AElementProcessor<ImageElement>, IReportElementP
     private const double ENGLISH_METRIC_UNITS_PER_INCH = 914400;
     private const double DEFAULT_RESOLUTION = 200;
     private static UInt32Value _imageCounter = 0;
-    private readonly object _syncO;
+    private static readonly object _syncO = new object();
 
     public ImageProcessor(IReportElement element, ReportElementProcessorFactory processorFactory, ILogger logger) 
         : base(element, processorFactory)
     {
-        _syncO = new object();
     }
     
     public void Process(BookmarkDescriptor bookmarkDescriptor, WordprocessingDocument wordDoc)
@@ -40,6 +39,7 @@ internal class ImageProcessor : AElementProcessor<ImageElement>, IReportElementP
         using (var stream = _element.Stream)
         {
             imagePart.FeedData(stream);
+            stream.Seek(0, SeekOrigin.Begin);
             using (var image = System.Drawing.Image.FromStream(stream))
             {
                 width = image.Width;

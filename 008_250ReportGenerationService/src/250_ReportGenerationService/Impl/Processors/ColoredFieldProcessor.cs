@@ -42,6 +42,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl.Processors
                 };
                 if (bookmarkDescriptor.Start.Parent?.Parent is TableCell tableCell)
                 {
+                    tableCell.TableCellProperties ??= new TableCellProperties();
                     tableCell.TableCellProperties.Shading = shading;
                 }
                 else

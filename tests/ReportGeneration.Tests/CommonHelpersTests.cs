@@ -20,5 +20,6 @@ public class CommonHelpersTests
         Assert.Equal(new DateTime(2024, 3, 5), new DateTime(2024, 3, 5, 13, 45, 10).DropTime());
 
         Assert.Equal("B305CADBB3BCE54F3AA59C64FEC00DEA", SecurityHelper.GetPasswordHash("password", "salt"));
+        Assert.NotEqual(SecurityHelper.GetPasswordHash("пароль", "salt"), SecurityHelper.GetPasswordHash("секрет", "salt"));
     }
 }

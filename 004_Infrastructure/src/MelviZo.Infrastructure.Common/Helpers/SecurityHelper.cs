@@ -9,7 +9,7 @@ namespace MelviZo.Infrastructure.Common.Helpers
         {
             using (var md5 = MD5.Create())
             {
-                var pass = Encoding.ASCII.GetBytes(password + salt);
+                var pass = Encoding.UTF8.GetBytes(password + salt);
 
                 var hash = md5.ComputeHash(pass);
                 var hashPass = new StringBuilder();

@@ -41,7 +41,7 @@ namespace RiskManagement.Application.Implementation.Services.DirectoryItemChange
             }
         }
 
-        private bool HandleInternal(Danger dangerWrapper,
+        private bool HandleInternal(Danger danger,
             DangerSource item,
             DirectoryItemChangeType changeType)
         {
@@ -50,7 +50,7 @@ namespace RiskManagement.Application.Implementation.Services.DirectoryItemChange
                 return false;
             }
             bool anyRemoved = false;
-            foreach (DangerFactor child in dangerWrapper.DangerFactors)
+            foreach (DangerFactor child in danger.DangerFactors)
             {
                 if (child.DangerSources.Contains(item))
                 {

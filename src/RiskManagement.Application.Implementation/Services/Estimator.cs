@@ -88,9 +88,9 @@ namespace RiskManagement.Application.Implementation.Services
                 
                 if (workplaceEstimates.Any())
                 {
-                    var v = workplaceEstimates.Sum(o => o.Value) / workplaceEstimates.Sum(o => o.EmployeeCount);
+                    var integralValue = workplaceEstimates.Sum(o => o.Value) / workplaceEstimates.Sum(o => o.EmployeeCount);
                     
-                    injector(marker.Item1, marker.Item2, workplaceEstimates, measures.Distinct().ToList(), v);
+                    injector(marker.Item1, marker.Item2, workplaceEstimates, measures.Distinct().ToList(), integralValue);
                 }
             }
         }

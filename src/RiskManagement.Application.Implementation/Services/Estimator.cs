@@ -42,12 +42,12 @@ namespace RiskManagement.Application.Implementation.Services
             foreach (var marker in dangerMarkers)
             {
                 var filteredWorkplaces = workplaces
-                    .Where(o => o.Dangers.Any(p => p.Id == marker.Item1))
+                    .Where(o => o.Dangers.Any(p => p.Id == marker.Id))
                     .Where(o =>
                     {
                         if (skipMinorErrors)
                         {
-                            var danger = o.Dangers.First(p => p.Id == marker.Item1);
+                            var danger = o.Dangers.First(p => p.Id == marker.Id);
 
                             return danger.Frequencies.FirstOrDefault() != null
                                    && danger.Exposures.FirstOrDefault() != null
@@ -61,7 +61,7 @@ namespace RiskManagement.Application.Implementation.Services
                 
                 var workplaceEstimates = filteredWorkplaces.Select(o =>
                 {
-                    var danger = o.Dangers.First(p => p.Id == marker.Item1);
+                    var danger = o.Dangers.First(p => p.Id == marker.Id);
                         
                     var frequency = danger.Frequencies.FirstOrDefault()
                         ?? throw new InsufficientDataException($"Отсутствуют данные о частоте опасности для рабочего места \"{o.Name}\"");
@@ -90,7 +90,7 @@ namespace RiskManagement.Application.Implementation.Services
                 {
                     var integralValue = workplaceEstimates.Sum(o => o.Value) / workplaceEstimates.Sum(o => o.EmployeeCount);
                     
-                    injector(marker.Item1, marker.Item2, workplaceEstimates, measures.Distinct().ToList(), integralValue);
+                    injector(marker.Id, marker.Name, workplaceEstimates, measures.Distinct().ToList(), integralValue);
                 }
             }
         }

@@ -26,18 +26,18 @@ internal class SimpleFieldProcessor : AElementProcessor<SimpleFieldElement>, IRe
                              ?? bookmarkDescriptor.Start.NextSibling<Run>()?.ChildElements
                              ?.FirstOrDefault(childEl => childEl is RunProperties);
 
-            var pArr = _element.Value.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            var lines = _element.Value.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
 
             //insert before, to preserve original word artifacts orientation, placing current field instead artifacts
-            var i = 0;
-            var wElement = new Run { RunProperties = (RunProperties?)runProperty?.Clone() };
-            foreach (var v in pArr)
+            var lineIdx = 0;
+            var newRun = new Run { RunProperties = (RunProperties?)runProperty?.Clone() };
+            foreach (var line in lines)
             {
-                var x = new Text(v);
-                if (i++ > 0) wElement.AppendChild(new Break());
-                wElement.AppendChild(x);
+                var text = new Text(line);
+                if (lineIdx++ > 0) newRun.AppendChild(new Break());
+                newRun.AppendChild(text);
             }
-            bookmarkDescriptor.StartContainer.InsertBeforeSelf(wElement);
+            bookmarkDescriptor.StartContainer.InsertBeforeSelf(newRun);
             
             foreach (var artefact in bookmarkDescriptor.Artifacts)
             {

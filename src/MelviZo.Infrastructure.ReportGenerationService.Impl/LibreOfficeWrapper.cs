@@ -91,8 +91,8 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                     await input.CopyToAsync(fs);
                 }
 
-                var isWinFilePrefix = Environment.OSVersion.Platform == PlatformID.Win32NT ? "/" : string.Empty;
-                var conversionHome = "file://" + isWinFilePrefix + Uri.EscapeUriString(_loConversionHome);
+                var winFilePrefix = Environment.OSVersion.Platform == PlatformID.Win32NT ? "/" : string.Empty;
+                var conversionHome = "file://" + winFilePrefix + Uri.EscapeUriString(_loConversionHome);
                 var psi = new ProcessStartInfo
                 {
                     WorkingDirectory = _loHomePath,

@@ -76,20 +76,20 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
                     }
                 }
             }
-            catch (MissingDataException errorMsg)
+            catch (MissingDataException missingDataError)
             {
                 // ReSharper disable once SwitchStatementMissingSomeCases
-                switch (errorMsg.Kind)
+                switch (missingDataError.Kind)
                 {
                     case MissingDataException.MissingDataKind.Image:
                         throw new ReportingException(
                             "Для формирования отчёта недостаточно данных: отсутствует изображение для поля \"" +
-                            errorMsg.Field + "\".",
-                            errorMsg);
+                            missingDataError.Field + "\".",
+                            missingDataError);
                     default:
                         throw new ReportingException(
                             "Для формирования отчёта недостаточно данных",
-                            errorMsg);
+                            missingDataError);
                 }
             }
             catch (Exception unexpectedError) when (unexpectedError is not ReportingException)

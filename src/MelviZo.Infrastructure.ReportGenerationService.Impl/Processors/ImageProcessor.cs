@@ -59,9 +59,9 @@ internal class ImageProcessor : AElementProcessor<ImageElement>, IReportElementP
             double rate;
             if (_element.IsBoundaryMax)
             {
-                var bestI = imgW > fitW ? fitW / imgW : 1;
-                var bestJ = imgH > fitH ? fitH / imgH : 1;
-                rate = Math.Min(bestI, bestJ);
+                var widthRate = imgW > fitW ? fitW / imgW : 1;
+                var heightRate = imgH > fitH ? fitH / imgH : 1;
+                rate = Math.Min(widthRate, heightRate);
             }
             else
             {

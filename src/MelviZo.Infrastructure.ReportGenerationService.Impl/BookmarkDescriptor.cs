@@ -13,7 +13,7 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
 
         public OpenXmlElement StartContainer =>
             Start.NextSibling() != null
-                ? (OpenXmlElement) Start
+                ? Start
                 : Start.Parent;
 
         public OpenXmlElement EndContainer => End;

@@ -30,7 +30,7 @@ internal class RepeatingBlockProcessor : AElementProcessor<RepeatingBlockElement
                             ?? throw new ReportingException("No sibling element found for bookmark: " + bookmarkDescriptor.Name);
             while (element != bookmarkDescriptor.EndContainer.PreviousSibling())
             {
-                var clone = (OpenXmlElement)element.CloneNode(true);
+                var clone = element.CloneNode(true);
                 blockContents.Add(clone);
                 element = element.NextSibling();
             }

@@ -38,9 +38,9 @@ namespace MelviZo.Infrastructure.ReportGenerationService.Impl
             {
                 return res.ToArray();
             }
-            for (var tmp = Start.Parent?.NextSibling(); tmp != null && tmp != End; tmp = tmp.NextSibling())
+            for (var sibling = Start.Parent?.NextSibling(); sibling != null && sibling != End; sibling = sibling.NextSibling())
             {
-                var descendants = tmp.Descendants();
+                var descendants = sibling.Descendants();
                 res.AddRange(descendants.TakeWhile(o => o.IsBefore(End)));
                 if (descendants.Contains(End))
                 {

@@ -98,8 +98,8 @@ internal class DangerRegistryReportBuilder : IReportBuilder
         list.Add(new RepeatingBlockElement("Row", rows.ToArray()));
         list.Add(new SimpleFieldElement("Date", _outputValueFormatter.Format(externalData["ReportDate"])));
         list.Add(new SimpleFieldElement("Date2", _outputValueFormatter.Format(externalData["ReportDate"])));
-        var cm = _reportCardRecordHelper.GetCommission(company);
-        _reportElementsHelper.FillCommissionElements(cm, list);
+        var commission = _reportCardRecordHelper.GetCommission(company);
+        _reportElementsHelper.FillCommissionElements(commission, list);
 
         return list.ToArray();
     }

@@ -55,7 +55,7 @@ internal partial class ActionPlanReportBuilder : IReportBuilder
 
                 string fileName = FileNameHelper.GetValidFileName($"План_мероприятий{fileNameSuffix}") + ".docx";
                 string outputFileName = Path.Combine(Path.GetTempPath(), fileName).ToUniqueName(() => res);
-                await File.WriteAllBytesAsync(outputFileName, ((MelviZo.Infrastructure.ReportGenerationService.Interfaces.Template)report).Body);
+                await File.WriteAllBytesAsync(outputFileName, report.Body);
                 res.Add(outputFileName);
             }
         }

@@ -95,8 +95,8 @@ internal partial class ActionPlanReportBuilder : IReportBuilder
                     var linkedDangers = linkedWorkplaces.SelectMany(q => q.Dangers.Where(r => r.Measures.Any(s => s.Id == o.Id))).ToArray();
 
                     return (
-                        o,
-                        estimates.Select(p => ( p.DangerName, p.IntegralValue, linkedWorkplaces.Select(q => q.Name).OrderBy(q => q).ToArray(), linkedDangers.SelectMany(q => q.Measures.Where(r => r.Id == o.Id && !string.IsNullOrWhiteSpace(r.Periodicity)).Select(r => r.Periodicity!)).OrderBy(q => q).Distinct().ToArray(), linkedDangers.SelectMany(q => q.Measures.Where(r => r.Id == o.Id && !string.IsNullOrWhiteSpace(r.Responsible)).Select(r => r.Responsible!)).OrderBy(q => q).Distinct().ToArray()))
+                        Measure: o,
+                        Estimates: estimates.Select(p => ( p.DangerName, p.IntegralValue, WorkplaceNames: linkedWorkplaces.Select(q => q.Name).OrderBy(q => q).ToArray(), Periodicities: linkedDangers.SelectMany(q => q.Measures.Where(r => r.Id == o.Id && !string.IsNullOrWhiteSpace(r.Periodicity)).Select(r => r.Periodicity!)).OrderBy(q => q).Distinct().ToArray(), Responsibles: linkedDangers.SelectMany(q => q.Measures.Where(r => r.Id == o.Id && !string.IsNullOrWhiteSpace(r.Responsible)).Select(r => r.Responsible!)).OrderBy(q => q).Distinct().ToArray()))
                     );
                 }).ToArray() ?? throw new ReportingException($"Для подразделения \"{department.Name}\" не выполнена оценка опасностей");
 
@@ -114,14 +114,14 @@ internal partial class ActionPlanReportBuilder : IReportBuilder
                         ProfstandardWorkplaceName = o.ProfStandardCode?.Description
                     }).ToArray()
                 },
-                MeasureItems = measures.SelectMany(o => o.Item2.Select(p => new MeasureItem
+                MeasureItems = measures.SelectMany(o => o.Estimates.Select(p => new MeasureItem
                 {
-                    MeasureName = o.o.Value!,
-                    DangerName = p.Item1,
-                    DangerValue = p.Item2,
-                    WorkplaceNames = p.Item3,
-                    Periodicities = p.Item4,
-                    Responsibles = p.Item5
+                    MeasureName = o.Measure.Value!,
+                    DangerName = p.DangerName,
+                    DangerValue = p.IntegralValue,
+                    WorkplaceNames = p.WorkplaceNames,
+                    Periodicities = p.Periodicities,
+                    Responsibles = p.Responsibles
                 })).ToArray()
             };
 

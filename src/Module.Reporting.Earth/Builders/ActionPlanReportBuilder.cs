@@ -67,7 +67,7 @@ internal partial class ActionPlanReportBuilder : IReportBuilder
     {
         List<ActionPlanCard> cards = new();
 
-        var res = new ActionPlanCard
+        var companyCard = new ActionPlanCard
         {
             Company = new Company
             {
@@ -100,7 +100,7 @@ internal partial class ActionPlanReportBuilder : IReportBuilder
                     );
                 }).ToArray() ?? throw new ReportingException($"Для подразделения \"{department.Name}\" не выполнена оценка опасностей");
 
-            ActionPlanCard card = res with
+            ActionPlanCard card = companyCard with
             {
                 Department = new Department
                 {

@@ -535,7 +535,7 @@ namespace RiskManagement.DesktopUI
             await _toolbarCommandGroup.DangersBatchUnlinkCommand.ExecuteAsync();
         }
         
-        private void db<T>() where T:class
+        private void ClearCopyPasteBuffer<T>() where T:class
         {
             CopyPasteBuffer.Clear();
         }

@@ -364,9 +364,9 @@ namespace RiskManagement.DesktopUI
             }
         }
         
-        private IReadOnlyCollection<(string _, Control __)> ValidateDirectoryInput()
+        private IReadOnlyCollection<(string error, Control control)> ValidateDirectoryInput()
         {
-            var res = new List<(string _, Control __)>();
+            var res = new List<(string error, Control control)>();
             
             if (string.IsNullOrWhiteSpace(dangerName.Text))
             {

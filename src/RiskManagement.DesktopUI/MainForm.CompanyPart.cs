@@ -243,12 +243,12 @@ namespace RiskManagement.DesktopUI
         {
             return Task.Run(() =>
             {
-                var names = _companyRepository.GetAll();
+                var companies = _companyRepository.GetAll();
                 Invoke(new Action(() =>
                 {
                     _companiesAutoCompleteSource.Clear();
-                    _companiesAutoCompleteSource.AddRange(names.Select(o => o.Name).ToArray());
-                    _companiesAutoCompleteSource.AddRange(names.Select(o => o.ShortName).ToArray());
+                    _companiesAutoCompleteSource.AddRange(companies.Select(o => o.Name).ToArray());
+                    _companiesAutoCompleteSource.AddRange(companies.Select(o => o.ShortName).ToArray());
                 }));
             });
         }

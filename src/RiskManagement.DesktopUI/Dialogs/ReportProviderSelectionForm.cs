@@ -51,12 +51,12 @@ public class ReportProviderSelectionForm : Form
         if (!string.IsNullOrWhiteSpace(previouslySelectedProviderGuidStr))
         {
             var previouslySelectedProviderGuid = Guid.Parse(previouslySelectedProviderGuidStr);
-            var oviousSelectedProvider = wrappers.FirstOrDefault(o => o.Provider.Id.Equals(previouslySelectedProviderGuid)) ?? wrappers[0];
+            var previouslySelectedProvider = wrappers.FirstOrDefault(o => o.Provider.Id.Equals(previouslySelectedProviderGuid)) ?? wrappers[0];
 
-            if (oviousSelectedProvider != null)
+            if (previouslySelectedProvider != null)
             {
-                providers.SelectedItem = oviousSelectedProvider;
-                Provider = oviousSelectedProvider.Provider;
+                providers.SelectedItem = previouslySelectedProvider;
+                Provider = previouslySelectedProvider.Provider;
             }
         }
         else

@@ -177,17 +177,17 @@ namespace RiskManagement.DesktopUI
                     var workplaceDangers = new List<DangerWrapper>(MergeDangersForWorkplace(_workplace)) { selectedDangerWrapper };
                     ShowDangers(workplaceDangers);
                     _workplace.Dangers.Add(selectedDangerWrapper);
-                    int selectedTregIndex = 0;
+                    int selectedDangerIndex = 0;
                     foreach (var item in _workplaceDangersSupportingList)
                     {
                         if (item.Id == selectedDanger.Id)
                         {
-                            this.workplaceDangers.SetItemChecked(selectedTregIndex, true);
-                            this.workplaceDangers.SetSelected(selectedTregIndex, true);
+                            this.workplaceDangers.SetItemChecked(selectedDangerIndex, true);
+                            this.workplaceDangers.SetSelected(selectedDangerIndex, true);
                             break;
                         }
 
-                        selectedTregIndex++;
+                        selectedDangerIndex++;
                     }
                     workplaceDangerSelector.Text = string.Empty;
                     appendWorkplaceDanger.Enabled = false;

@@ -95,10 +95,10 @@ namespace RiskManagement.DesktopUI {
                     var combinationMismatch = false;
 
                     for (Int32 i = 0; i < item.Combination.Count && i < _registeredInput.Count; i++) {
-                        var arg1 = item.Combination.ElementAt(i);
-                        var arg2 = _registeredInput.ElementAt(i);
+                        var expected = item.Combination.ElementAt(i);
+                        var registered = _registeredInput.ElementAt(i);
 
-                        if (arg1.keyCode != arg2.keyCode || arg1.state != arg2.state) {
+                        if (expected.keyCode != registered.keyCode || expected.state != registered.state) {
                             combinationMismatch = true;
                             break;
                         }

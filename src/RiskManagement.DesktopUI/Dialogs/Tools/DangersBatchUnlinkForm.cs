@@ -132,13 +132,13 @@ public class DangersBatchUnlinkForm : Form
         foreach (var item in profStandards.CheckedItems)
             checkedItems.Add(item as ProfStandardCode);
 
-        var conn = checkedItems.Count(o => o.Dangers.Any());
-        if (conn == 0)
+        var linkedCount = checkedItems.Count(o => o.Dangers.Any());
+        if (linkedCount == 0)
         {
             MessageBoxHelper.Info("Ни один из выбранных профстандартов не связан с опасностями");
             return;
         }
-        if (!MessageBoxHelper.Ask($"Выбрано профстандартов: {checkedItems.Count}. Из них {conn} имеют связанные опасности. Удалить для них связь с опасностями?"))
+        if (!MessageBoxHelper.Ask($"Выбрано профстандартов: {checkedItems.Count}. Из них {linkedCount} имеют связанные опасности. Удалить для них связь с опасностями?"))
             return;
 
         if (checkedItems.Count == _profStandards.Count && !MessageBoxHelper.Ask("Выбраны ВСЕ доступные профстандарты, продолжить?"))

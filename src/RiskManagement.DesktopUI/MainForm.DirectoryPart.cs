@@ -66,13 +66,13 @@ namespace RiskManagement.DesktopUI
                             _dangerChangeHandler.Handle(_danger, item, changeType, () => ShowDanger(_danger));
                             DangerItemsChanged?.Invoke(this, EventArgs.Empty);
 
-                            var c = (ProfStandardCode)item;
+                            var profStandardCode = (ProfStandardCode)item;
 
-                            if (changeType == DirectoryItemChangeType.Delete && _directoryChangeService.HasLinkedWorkplaces(_danger, c))
+                            if (changeType == DirectoryItemChangeType.Delete && _directoryChangeService.HasLinkedWorkplaces(_danger, profStandardCode))
                             {
                                 if (MessageBoxHelper.Ask("Удалить также связь с опасностью для рабочих мест организаций, которые связаны с данным профстандартом?"))
                                 {
-                                    _directoryChangeService.TrackProfStandardUnlink(_danger, c);
+                                    _directoryChangeService.TrackProfStandardUnlink(_danger, profStandardCode);
                                 }
                             }
                         }),

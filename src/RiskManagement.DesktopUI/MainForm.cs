@@ -239,7 +239,7 @@ namespace RiskManagement.DesktopUI
                         IOutputValueFormatter outputValueFormatter,
                         IRiskLevelResolver riskLevelResolver,
                         IReportingManager reportingManager,
-                        IDirectoryChangeService directoryChangeHandler,
+                        IDirectoryChangeService directoryChangeService,
                         DangerChangeHandler dangerChangeHandler,
                         CompanyDirectoryItemChangeHandler companyDirectoryItemChangeHandler,
                         WorkplaceDangerChangeHandler workplaceDangerChangeHandler,
@@ -266,7 +266,7 @@ namespace RiskManagement.DesktopUI
             _estimator = estimator;
             _outputValueFormatter = outputValueFormatter;
             _riskLevelResolver = riskLevelResolver;
-            _directoryChangeService = directoryChangeHandler;
+            _directoryChangeService = directoryChangeService;
             _dangerChangeHandler = dangerChangeHandler;
             _companyDirectoryItemChangeHandler = companyDirectoryItemChangeHandler;
             _workplaceDangerChangeHandler = workplaceDangerChangeHandler;

@@ -22,7 +22,7 @@ public class EmployeeForm : Form
 
         RefreshUiAvailability();
 
-        void HandleKeyUp(object e, KeyEventArgs args)
+        void HandleKeyUp(object sender, KeyEventArgs args)
         {
             if (args.KeyCode == Keys.Enter && ok.Enabled)
                 ok.PerformClick();

@@ -84,9 +84,8 @@ namespace RiskManagement.DesktopUI
             SetBusy(true);
 
             // SaveDirectoryAsync/SaveCompanyAsync сами журналируют и показывают ошибку сохранения
-            var saved = await Task.Run(() =>
+            var wasError = !await Task.Run(() =>
                 isDirectoryMode ? SaveDirectoryAsync() : SaveCompanyAsync());
-            var wasError = !saved;
 
             if (!wasError && !isDirectoryMode)
             {

@@ -78,8 +78,7 @@ namespace RiskManagement.DesktopUI {
             {
                 if (x is T)
                 {
-                    T t = (T)x;
-                    result.Add(t);
+                    result.Add((T)x);
                 }
             }
             return result;

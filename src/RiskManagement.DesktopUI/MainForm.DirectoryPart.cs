@@ -501,7 +501,6 @@ namespace RiskManagement.DesktopUI
             }
 
             var text = danger.ToString();
-            using var dashPen = new Pen(SystemColors.ControlText, 2) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot };
             using var foreColorBrush = new SolidBrush(e.ForeColor);
 
             e.Graphics.DrawString(text, e.Font, foreColorBrush, e.Bounds.X + PADDING_LEFT, e.Bounds.Y);

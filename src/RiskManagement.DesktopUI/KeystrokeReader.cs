@@ -78,8 +78,8 @@ namespace RiskManagement.DesktopUI {
         public void Register(Int32 keyCode, GlobalKeyboardHook.KeyboardState state) {
             var currentInput = (keyCode, state);
             var knownCombinations = _knownKeystrokes
-                                        .Where(o => o.ExpectedEnding.Item1 == currentInput.Item1
-                                                    && o.ExpectedEnding.Item2 == currentInput.Item2)
+                                        .Where(o => o.ExpectedEnding.keyCode == currentInput.keyCode
+                                                    && o.ExpectedEnding.state == currentInput.state)
                                         .ToArray();
 
             if (knownCombinations.Any()) {

@@ -36,14 +36,14 @@ internal class ProfStandardRepository : IExtendedDirectoryRepository<ProfStandar
 		
 	public IReadOnlyCollection<ProfStandardCode> GetAll(Predicate<ProfStandardCode> predicate = null)
 	{
-		using (var _ = _contextFactory.Create())
-			return _.ProfStandardCodes.AsNoTracking().ToArray().Where(o => predicate?.Invoke(o) ?? true).ToArray();
+		using (var context = _contextFactory.Create())
+			return context.ProfStandardCodes.AsNoTracking().ToArray().Where(o => predicate?.Invoke(o) ?? true).ToArray();
 	}
 
 	public async Task<ProfStandardCode> GetAsync(ulong id)
 	{
-		using (var _ = _contextFactory.Create())
-			return await _.ProfStandardCodes.FindAsync(id).AsTask();
+		using (var context = _contextFactory.Create())
+			return await context.ProfStandardCodes.FindAsync(id).AsTask();
 	}
 
 	public async Task SaveAsync(ProfStandardCode profStandard)

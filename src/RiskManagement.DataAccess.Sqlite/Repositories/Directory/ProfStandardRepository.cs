@@ -43,7 +43,7 @@ internal class ProfStandardRepository : IExtendedDirectoryRepository<ProfStandar
 	public async Task<ProfStandardCode> GetAsync(ulong id)
 	{
 		using (var context = _contextFactory.Create())
-			return await context.ProfStandardCodes.FindAsync(id).AsTask();
+			return await context.ProfStandardCodes.FindAsync(id);
 	}
 
 	public async Task SaveAsync(ProfStandardCode profStandard)

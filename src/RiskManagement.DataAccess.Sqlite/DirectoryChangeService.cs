@@ -19,9 +19,9 @@ internal class DirectoryChangeService : IDirectoryChangeService
     public bool HasLinkedWorkplaces(Danger danger, ProfStandardCode profStandardCode)
     {
         var companies = _companyRepository.GetAll();
-        foreach (var bld in companies)
+        foreach (var company in companies)
         {
-            var links = bld.Departments.SelectMany(o => o.Workplaces).Where(o => o.ProfStandardCode?.Id == profStandardCode.Id).ToArray();
+            var links = company.Departments.SelectMany(o => o.Workplaces).Where(o => o.ProfStandardCode?.Id == profStandardCode.Id).ToArray();
             if (links.Any())
             {
                 if (links.Any(o => o.Dangers.Any(p => p.Id == danger.Id)))
@@ -37,9 +37,9 @@ internal class DirectoryChangeService : IDirectoryChangeService
     public void TrackProfStandardUnlink(Danger danger, ProfStandardCode profStandardCode)
     {
         var companies = _companyRepository.GetAll();
-        foreach (var bld in companies)
+        foreach (var company in companies)
         {
-            var links = bld.Departments.SelectMany(o => o.Workplaces).Where(o => o.ProfStandardCode?.Id == profStandardCode.Id).ToArray();
+            var links = company.Departments.SelectMany(o => o.Workplaces).Where(o => o.ProfStandardCode?.Id == profStandardCode.Id).ToArray();
             if (links.Any())
             {
                 foreach (var wp in links)
@@ -48,7 +48,7 @@ internal class DirectoryChangeService : IDirectoryChangeService
                     if (dangerLink != null)
                     {
                         wp.Dangers.Remove(dangerLink);
-                        _buffer.Add(bld);
+                        _buffer.Add(company);
                     }
                 }
             }
@@ -57,9 +57,9 @@ internal class DirectoryChangeService : IDirectoryChangeService
 
     public async Task CommitAsync()
     {
-        foreach (var bld in _buffer)
+        foreach (var company in _buffer)
         {
-            await _companyRepository.SaveAsync(bld);
+            await _companyRepository.SaveAsync(company);
         }
         
         _buffer.Clear();

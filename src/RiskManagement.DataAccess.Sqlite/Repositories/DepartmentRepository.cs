@@ -53,9 +53,9 @@ internal class DepartmentRepository: IEntityRepository<Department>
             trackedCompany.Departments.Remove(trackedDepartment);
             await context.SaveChangesAsync();
 
-            foreach (var sp in trackedDepartment.Workplaces)
+            foreach (var workplace in trackedDepartment.Workplaces)
             {
-                context.Workplaces.Remove(sp);
+                context.Workplaces.Remove(workplace);
             }
 
             await context.SaveChangesAsync();

@@ -1051,7 +1051,6 @@ public class FixDangersInStoredJsons : Migration, IDurableDatabaseUpdate
       .AddJsonFile(configurationPath)
       .Build();
     var connectionString = configuration.GetConnectionString("Default");
-    var connection = new SqliteConnection(connectionString);
-    return connection;
+    return new SqliteConnection(connectionString);
   }
 }

@@ -203,8 +203,8 @@ public class FixDangersInStoredJsons : Migration, IDurableDatabaseUpdate
     }
 
     return records
-      .SelectMany(o => o.OldIds.Select(p => (Id: (ulong)p, new Danger(Id: o.Id, o.DangerName))))
-      .ToDictionary(o => o.Id, o => o.Item2);
+      .SelectMany(o => o.OldIds.Select(p => (Id: (ulong)p, Danger: new Danger(Id: o.Id, o.DangerName))))
+      .ToDictionary(o => o.Id, o => o.Danger);
   }
 
   private record DangerMapping(uint Id, uint[] OldIds, string DangerName);
